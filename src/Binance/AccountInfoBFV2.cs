@@ -56,3 +56,51 @@ public class AccountInfoBFV2
     [JsonProperty("positions")]
     public Position[] Positions { get; set; }
 }
+
+public class Asset
+{
+    [JsonProperty("asset")]
+    public string AssetName { get; set; }
+    [JsonProperty("walletBalance")]
+    public decimal WalletBalance { get; set; }
+    [JsonProperty("unrealizedProfit")]
+    public decimal UnrealizedProfit { get; set; }
+    [JsonProperty("marginBalance")]
+    public decimal MarginBalance { get; set; }
+    [JsonProperty("maintMargin")]
+    public decimal MaintMargin { get; set; }
+    [JsonProperty("initialMargin")]
+    public decimal InitialMargin { get; set; }
+    [JsonProperty("positionInitialMargin")]
+    public decimal PositionInitialMargin { get; set; }
+    [JsonProperty("openOrderInitialMargin")]
+    public decimal OpenOrderInitialMargin { get; set; }
+    [JsonProperty("crossWalletBalance")]
+    public decimal CrossWalletBalance { get; set; }
+    [JsonProperty("crossUnPnl")]
+    public decimal CrossUnPnl { get; set; }
+    [JsonProperty("availableBalance")]
+    public decimal AvailableBalance { get; set; }
+    [JsonProperty("maxWithdrawAmount")]
+    public decimal MaxWithdrawAmount { get; set; }
+    [JsonProperty("marginAvailable")]
+    public bool MarginAvailable { get; set; }
+    [JsonProperty("updateTime")]
+    public long UpdateTime { get; set; }
+}
+
+public class Position
+{
+    [JsonProperty("symbol")]
+    public string Symbol { get; set; }
+    [JsonProperty("initialMargin")]
+    public decimal InitialMargin { get; set; }
+    [JsonProperty("maintMargin")]
+    public decimal MaintMargin { get; set; }
+    [JsonProperty("unrealizedProfit")]
+    public decimal UnrealizedProfit { get; set; }
+    [JsonProperty("leverage")]
+    public int Leverage { get; set; }
+    [JsonProperty("isolated")]
+    public bool Isolated { get; set; }
+}

@@ -166,6 +166,21 @@ namespace TradeTable.Binance
         [JsonPropertyAttribute("msg")]
         public string Msg { get; set; }
     }
+    public class GetPositionModeBFV1
+    {
+        [JsonPropertyAttribute("dualSidePosition")]
+        public bool DualSidePosition { get; set; }
+    }
+    public class GetMultiAssetsModeBFV1
+    {
+        [JsonPropertyAttribute("multiAssetsMargin")]
+        public bool MultiAssetsMargin { get; set; }
+    }
+    public class ServerTimeBFV1
+    {
+        [JsonPropertyAttribute("serverTime")]
+        public long ServerTime { get; set; }
+    }
     /// <summary>
     /// Maps the order-query reply; unlike BatchOrdersResponse it has "time" and no cumQty, code or
     /// msg, so an error reply deserialized into it leaves every field at its default.

@@ -78,17 +78,17 @@ namespace TradeTable.Binance
 
             var request = new RestRequest("/v1/order", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddQueryParameter("side", side, addToUrlSegment: true);
-            request.AddQueryParameter("type", "MARKET", addToUrlSegment: true);
-            request.AddQueryParameter("quantity", quantity, addToUrlSegment: true);
-            request.AddQueryParameter("newClientOrderId", newClientOrderId, addToUrlSegment: true);
-            request.AddQueryParameter("newOrderRespType", "RESULT", addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddQueryParameter("symbol", symbol, encode: true);
+            request.AddQueryParameter("side", side, encode: true);
+            request.AddQueryParameter("type", "MARKET", encode: true);
+            request.AddQueryParameter("quantity", quantity, encode: true);
+            request.AddQueryParameter("newClientOrderId", newClientOrderId, encode: true);
+            request.AddQueryParameter("newOrderRespType", "RESULT", encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
             // The signed string must list the same parameters, in the same order and with the same
             // values, as the query parameters added above; adding, removing or reordering a
             // parameter without changing this string breaks the signature.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=MARKET" + "&quantity=" + quantity + "&newClientOrderId=" + newClientOrderId + "&newOrderRespType=RESULT&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=MARKET" + "&quantity=" + quantity + "&newClientOrderId=" + newClientOrderId + "&newOrderRespType=RESULT&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         //Crear nueva orden test
@@ -102,18 +102,18 @@ namespace TradeTable.Binance
             var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/order/test", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddQueryParameter("side", side, addToUrlSegment: true);
-            request.AddQueryParameter("type", type, addToUrlSegment: true);
-            request.AddQueryParameter("timeInForce", timeInForce, addToUrlSegment: true);
-            request.AddQueryParameter("quantity", quantity, addToUrlSegment: true);
-            request.AddQueryParameter("price", price, addToUrlSegment: true);
-            request.AddQueryParameter("newClientOrderId", newClientOrderId, addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddQueryParameter("symbol", symbol, encode: true);
+            request.AddQueryParameter("side", side, encode: true);
+            request.AddQueryParameter("type", type, encode: true);
+            request.AddQueryParameter("timeInForce", timeInForce, encode: true);
+            request.AddQueryParameter("quantity", quantity, encode: true);
+            request.AddQueryParameter("price", price, encode: true);
+            request.AddQueryParameter("newClientOrderId", newClientOrderId, encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
             // Every parameter is signed even when empty, so a null or empty timeInForce or price
             // still appears as "name=" in the signed string and must appear the same way in the
             // query.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=" + type + "&timeInForce=" + timeInForce + "&quantity=" + quantity + "&price=" + price + "&newClientOrderId=" + newClientOrderId + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=" + type + "&timeInForce=" + timeInForce + "&quantity=" + quantity + "&price=" + price + "&newClientOrderId=" + newClientOrderId + "&timestamp=" + timestampString), encode: true);
 
 
             return await client.ExecutePostAsync(request);
@@ -125,12 +125,12 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/batchOrders", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("batchOrders", batchOrders, addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddQueryParameter("batchOrders", batchOrders, encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
             // The signed string must match the bytes the server receives, so batchOrders is
             // URL-encoded here before signing while the raw JSON is passed to AddQueryParameter
             // for RestSharp to encode; if the two encodings differ, the signature check fails.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("batchOrders=" + WebSocketSharp.Ext.UrlEncode(batchOrders) + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("batchOrders=" + WebSocketSharp.Ext.UrlEncode(batchOrders) + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         // Crear nueva orden market
@@ -144,14 +144,14 @@ namespace TradeTable.Binance
             var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/order", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddQueryParameter("side", side, addToUrlSegment: true);
-            request.AddQueryParameter("type", type, addToUrlSegment: true);
-            request.AddQueryParameter("quantity", quantity, addToUrlSegment: true);
-            request.AddQueryParameter("newClientOrderId", newClientOrderId, addToUrlSegment: true);
-            request.AddQueryParameter("newOrderRespType", "RESULT", addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=" + type + "&quantity=" + quantity + "&newClientOrderId=" + newClientOrderId + "&newOrderRespType=RESULT&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("symbol", symbol, encode: true);
+            request.AddQueryParameter("side", side, encode: true);
+            request.AddQueryParameter("type", type, encode: true);
+            request.AddQueryParameter("quantity", quantity, encode: true);
+            request.AddQueryParameter("newClientOrderId", newClientOrderId, encode: true);
+            request.AddQueryParameter("newOrderRespType", "RESULT", encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&side=" + side + "&type=" + type + "&quantity=" + quantity + "&newClientOrderId=" + newClientOrderId + "&newOrderRespType=RESULT&timestamp=" + timestampString), encode: true);
             return await client.ExecutePostAsync(request);
         }
         //Server Time for client
@@ -160,7 +160,7 @@ namespace TradeTable.Binance
             // Unsigned request; only the API key header is sent.
             var request = new RestRequest("/v1/time", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            return await RestClientfapiV1.GetAsync(request);
+            return await RestClientfapiV1.ExecuteGetAsync(request);
 
         }
         //Obt Account Info for client
@@ -171,9 +171,9 @@ namespace TradeTable.Binance
             var request = new RestRequest("/v2/account", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             // Only the timestamp is signed because it is the only parameter.
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), addToUrlSegment: true);
-            return await RestClientfapiV2.GetAsync(request);
+            request.AddParameter("timestamp", timestampString, encode: true);
+            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), encode: true);
+            return await RestClientfapiV2.ExecuteGetAsync(request);
         }
         //Obt Balance Info
         public static async Task<List<BalanceInfoBFV2>> GetBalanceInfoBFV2Async()
@@ -183,9 +183,9 @@ namespace TradeTable.Binance
             var client = new RestClient(UrlBFV2);
             var request = new RestRequest("/v2/balance", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), addToUrlSegment: true);
-            var response = await client.GetAsync(request);
+            request.AddParameter("timestamp", timestampString, encode: true);
+            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), encode: true);
+            var response = await client.ExecuteGetAsync(request);
             // On any failed response an empty list is returned, so callers cannot tell a failure
             // from an account with no balances.
             if (response.IsSuccessful)
@@ -206,9 +206,9 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v2/positionRisk", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), addToUrlSegment: true);
-            return await RestClientfapiV2.GetAsync(request);
+            request.AddParameter("timestamp", timestampString, encode: true);
+            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), encode: true);
+            return await RestClientfapiV2.ExecuteGetAsync(request);
         }
         // Exchange Information
         public static async Task<RestResponse> ExchangeInfoBFV1Async()
@@ -217,7 +217,7 @@ namespace TradeTable.Binance
             var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/exchangeInfo", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            RestResponse response = await client.GetAsync(request);
+            RestResponse response = await client.ExecuteGetAsync(request);
             // Returns null on failure, so callers must check for null before reading the response.
             if (response.IsSuccessful)
             {
@@ -236,27 +236,27 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/allOrders", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddParameter("symbol", symbol, encode: true);
+            request.AddParameter("timestamp", timestampString, encode: true);
             // The symbol is sent and signed as given, without uppercasing, so its case must
             // already match what the server expects.
-            request.AddParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&timestamp=" + timestampString), encode: true);
 
-            return await RestClientfapiV1.GetAsync(request);
+            return await RestClientfapiV1.ExecuteGetAsync(request);
         }
         //Obt lista simbolo de Precios y Cotizacion para client
         public static async Task<RestResponse> GetSymbolPriceTickerListBFforClientAsync(RestClient RestClientfapiV1)
         {
             var request = new RestRequest("/v1/ticker/price", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            return await RestClientfapiV1.GetAsync(request);
+            return await RestClientfapiV1.ExecuteGetAsync(request);
         }
         // Crear escuchador de claves de usuario for client
         public static async Task<RestResponse> PostListenKeyBFforClientAsync(RestClient RestClientfapiV1)
         {
             var request = new RestRequest("/v1/listenKey", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            return await RestClientfapiV1.PostAsync(request);
+            return await RestClientfapiV1.ExecutePostAsync(request);
         }
         //Mantener escuchador de datos de usuario
         public static async Task<bool> KeepAliveUserDataStreamBFAsync()
@@ -264,7 +264,7 @@ namespace TradeTable.Binance
             var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/listenKey", Method.Put);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            var response = await client.PutAsync(request);
+            var response = await client.ExecutePutAsync(request);
             if (response.IsSuccessful)
             {
                 // Lógica para manejar los datos si la solicitud es exitosa
@@ -282,7 +282,7 @@ namespace TradeTable.Binance
             var request = new RestRequest("/v1/listenKey", Method.Delete);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
 
-            var response = await client.DeleteAsync(request);
+            var response = await client.ExecuteDeleteAsync(request);
             if (response.IsSuccessful)
             {
                 return true;
@@ -298,9 +298,9 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/positionSide/dual", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), addToUrlSegment: true);
-            return await RestClientfapiV1.GetAsync(request);
+            request.AddParameter("timestamp", timestampString, encode: true);
+            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), encode: true);
+            return await RestClientfapiV1.ExecuteGetAsync(request);
         }
         //Change position mode for client
         public static async Task<RestResponse> ChangePositionModeBFforClientAsync(bool dualSidePosition, RestClient RestClientfapiV1)
@@ -309,11 +309,11 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/positionSide/dual", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("dualSidePosition", dualSidePosition.ToString(), addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddQueryParameter("dualSidePosition", dualSidePosition.ToString(), encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
             // bool.ToString() yields "True" or "False"; the same text is sent and signed, so both
             // sides agree whatever casing the server expects.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("dualSidePosition=" + dualSidePosition.ToString() + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("dualSidePosition=" + dualSidePosition.ToString() + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         // Obt multi-assets mode para cliente
@@ -323,9 +323,9 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/multiAssetsMargin", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), addToUrlSegment: true);
-            return await RestClientfapiV1.GetAsync(request);
+            request.AddParameter("timestamp", timestampString, encode: true);
+            request.AddParameter("signature", SignatureBinanceFutures("timestamp=" + timestampString), encode: true);
+            return await RestClientfapiV1.ExecuteGetAsync(request);
         }
         // Change multi-assets mode for client
         public static async Task<RestResponse> ChangeMultiAssetsModeBFforClientAsync(bool multiAssetsMargin, RestClient RestClientfapiV1)
@@ -334,11 +334,11 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/multiAssetsMargin", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("multiAssetsMargin", multiAssetsMargin.ToString(), addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
+            request.AddQueryParameter("multiAssetsMargin", multiAssetsMargin.ToString(), encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
             // Same rule as the position mode call: the capitalized bool text is both sent and
             // signed.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("multiAssetsMargin=" + multiAssetsMargin.ToString() + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("multiAssetsMargin=" + multiAssetsMargin.ToString() + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         //Change margin Type
@@ -350,10 +350,10 @@ namespace TradeTable.Binance
 
             var request = new RestRequest("/v1/marginType", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddQueryParameter("marginType", marginType, addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&marginType=" + marginType + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("symbol", symbol, encode: true);
+            request.AddQueryParameter("marginType", marginType, encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&marginType=" + marginType + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         // Change initial Leverage
@@ -364,10 +364,10 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/leverage", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("symbol", symbol, addToUrlSegment: true);
-            request.AddQueryParameter("leverage", leverage.ToString(), addToUrlSegment: true);
-            request.AddQueryParameter("timestamp", timestampString, addToUrlSegment: true);
-            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&leverage=" + leverage.ToString() + "&timestamp=" + timestampString), addToUrlSegment: true);
+            request.AddQueryParameter("symbol", symbol, encode: true);
+            request.AddQueryParameter("leverage", leverage.ToString(), encode: true);
+            request.AddQueryParameter("timestamp", timestampString, encode: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("symbol=" + symbol + "&leverage=" + leverage.ToString() + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
      

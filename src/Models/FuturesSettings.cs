@@ -14,6 +14,11 @@ namespace TradeTable.Models
         private int _Leverage;
         private bool _EnableSwitchBF;
         private bool _AllSelectedBF;
+        private decimal _InitialMargin;
+        private decimal _MaintMargin;
+        private decimal _UnrealizedProfit;
+        private string _PositionSide;
+        private string _PositionSideConverter;
 
         public int Num
         {
@@ -97,6 +102,15 @@ namespace TradeTable.Models
                 OnPropertyChanged(StringTable.GetString210());
             }
         }
+
+        /// <summary>
+        /// The position figures and side are set when the row is made and raise no change event.
+        /// </summary>
+        public decimal InitialMargin { get { return _InitialMargin; } set { _InitialMargin = value; } }
+        public decimal MaintMargin { get { return _MaintMargin; } set { _MaintMargin = value; } }
+        public decimal UnrealizedProfit { get { return _UnrealizedProfit; } set { _UnrealizedProfit = value; } }
+        public string PositionSide { get { return _PositionSide; } set { _PositionSide = value; } }
+        public string PositionSideConverter { get { return _PositionSideConverter; } set { _PositionSideConverter = value; } }
 
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged(string propertyName = "")
