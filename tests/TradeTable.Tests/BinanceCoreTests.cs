@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using RestSharp;
+using TradeTable.Binance;
+using Xunit;
+
+namespace TradeTable.Tests
+{
+    public class BinanceCoreTests
+    {
+        private static string Query(string rawUrl) => rawUrl.Substring(rawUrl.IndexOf('?') + 1);
+
+        /// <summary>
+        /// The signature must be the HMAC of the query exactly as the server receives it.
+        /// </summary>
+        private static void AssertSigned(string rawUrl, string secret)
+        {
+            string query = Query(rawUrl);
+            int at = query.IndexOf("&signature=", StringComparison.Ordinal);
+            Assert.True(at > 0, rawUrl);
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secret));
+            string expected = Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(query.Substring(0, at))));
+            Assert.Equal(expected, query.Substring(at + "&signature=".Length), ignoreCase: true);
+        }
+
+        [Fact]
+        public void SignatureMatchesThePublishedExample()
+        {
+            BinanceCore.SecretKeyBF = "NhqPtmdSJYdKjVHjA7PZj4Mge3R5YNiP1e3UZjInClVN65XAbvqqM6A7H5fATj0j";
+            string signature = BinanceCore.SignatureBinanceFutures("symbol=LTCBTC&side=BUY&type=LIMIT&timeInForce=GTC&quantity=1&price=0.1&recvWindow=5000&timestamp=1499827319559");
+            Assert.Equal("C8DB56825AE71D6D79447849E617115F4A920FA2ACDCAB2B053C4B2838BD6B71", signature);
+        }
+
+        [Fact]
+        public async Task SignedOrderAndAccountRequestsReachTheServer()
+        {
+            BinanceCore.SecretKeyBF = "test-secret";
+            BinanceCore.PublicKeyBF = "test-key";
+            using var server = new LoopbackServer((200, "{}"), (200, "{}"), (200, "[]"));
+            using var client = new RestClient(server.Url + "fapi/");
+
+            await BinanceCore.PostMarketNewOrderBFforClientAsync("btcusdt", "BUY", "0.5", "123", client);
+            await BinanceCore.AccountInfoBFV2forClientAsync(client);
+            await BinanceCore.PostMarketNewBatchOrdersBFforClientAsync("[{\"symbol\":\"BTCUSDT\",\"side\":\"BUY\"}]", client);
+
+            var requests = server.Requests.ToArray();
+            Assert.Equal("POST", requests[0].Method);
+            Assert.StartsWith("/fapi/v1/order?symbol=BTCUSDT&side=BUY&type=MARKET&quantity=0.5&newClientOrderId=123&newOrderRespType=RESULT&timestamp=", requests[0].RawUrl);
+            Assert.Equal("test-key", requests[0].ApiKey);
+            AssertSigned(requests[0].RawUrl, "test-secret");
+
+            Assert.Equal("GET", requests[1].Method);
+            Assert.StartsWith("/fapi/v2/account?timestamp=", requests[1].RawUrl);
+            AssertSigned(requests[1].RawUrl, "test-secret");
+
+            Assert.StartsWith("/fapi/v1/batchOrders?batchOrders=", requests[2].RawUrl);
+            AssertSigned(requests[2].RawUrl, "test-secret");
+        }
+
+        [Fact]
+        public async Task ExchangeInfoIsNullOnAFailedReply()
+        {
+            using var server = new LoopbackServer((500, "{}"), (200, "{\"symbols\":[]}"));
+            BinanceCore.UrlBFV1 = server.Url + "fapi/";
+            BinanceCore.PublicKeyBF = "test-key";
+
+            Assert.Null(await BinanceCore.ExchangeInfoBFV1Async());
+            var response = await BinanceCore.ExchangeInfoBFV1Async();
+            Assert.Equal("{\"symbols\":[]}", response.Content);
+            Assert.Equal("/fapi/v1/exchangeInfo", server.Requests.Last().RawUrl);
+        }
+    }
+}
