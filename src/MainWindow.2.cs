@@ -150,7 +150,7 @@ namespace TradeTable
             if (accountInfo != null && accountInfo.Assets != null && accountInfo.Assets.Count() > 0)
             {
                 //更新保证金数据
-                Dispatcher.InvokeAsync(() => { UpDateAssetsBFView(accountInfo.Assets); });
+                Dispatcher.InvokeAsync(() => { RefreshAssetList(accountInfo); });
 
                 result = true;
             }
@@ -203,7 +203,7 @@ namespace TradeTable
                         var listenKeyBF = JsonConvert.DeserializeObject<PostListenKeyBF>(listenKeyResult.Content);
                         ListenKey = listenKeyBF.ListenKey;
                         SetListenKeyTimerBF();
-                        Dispatcher.InvokeAsync(() => { UpDateListenTimesBFView(); });
+                        Dispatcher.InvokeAsync(() => { UpdateBalanceText(); });
                     }
                     else
                     {

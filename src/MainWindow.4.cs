@@ -7,7 +7,7 @@ namespace TradeTable
             // Skips the check while a connect or settings change is in progress.
             if (StopActionsToChangAccountSettings) return;
 
-            await ValidateAccessAsync();
+            await ConnectToAccountBFcommand();
         }
     }
 }

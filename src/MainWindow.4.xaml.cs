@@ -23,8 +23,6 @@ using System.Security.Permissions;
 
 using System.Net.Http.Headers;
 
-using TradeTable.Views;
-using TradeTable.Helper;
 using Localization;
 
 namespace TradeTable
@@ -333,6 +331,8 @@ namespace TradeTable
             try
             {
                 // Any exception that escapes the connection flow closes the window.
+                string storedVisitors = await fileIOService.LoadVAsync();
+                visitors = string.IsNullOrWhiteSpace(storedVisitors) ? new List<Visitor>() : JsonConvert.DeserializeObject<List<Visitor>>(storedVisitors);
                 await ConnectAccountAsync();
             }
             catch

@@ -4,12 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using TradeTable.Binance;
-using TradeTable.CsvManager;
-using TradeTable.Http;
 using TradeTable.Phemex;
-using TradeTable.UserControls;
-using static TradeTable.FileModel;
-using static TradeTable.UserControls.LogAndResultMsgViewer;
 
 namespace TradeTable;
 
@@ -42,7 +37,7 @@ public partial class MainWindow : Window
                 var output = apiResponse.Content.ToString();
 
                 // Appends rather than replaces, so earlier replies stay visible.
-                ResultMessage += $"[{startTime}S~{endTime}S],{limit:0000}개 : " + $"[{output}]\n";
+                ResultTxt.ResultMessage += $"[{startTime}S~{endTime}S],{limit:0000}개 : " + $"[{output}]\n";
             }
 
             limit++;

@@ -65,7 +65,7 @@ namespace TradeTable
             }
 
             ActiveGroupsGrid.ItemsSource = CryptoCoinSpreadList;
-            CryptoCoinSpreadList.ListChanged += OnSettingsListChanged;
+            CryptoCoinSpreadList.ListChanged += BFMarketListBFcommand;
 
             // Start with an empty list so the grid and the handler below still have a list when
             // the load fails.
@@ -222,7 +222,7 @@ namespace TradeTable
 
                 // The number matched to this user goes to fileIOService before any data set is
                 // loaded. If no visitor matches, lastStatusMessage keeps its earlier value.
-                fileIOService.sffx = lastStatusMessage;
+                fileIOService.FileSuffix = lastStatusMessage;
 
                 string ResJsonTPS = string.Empty;
 
@@ -298,7 +298,7 @@ namespace TradeTable
                 // grids are loaded.
                 if (!string.IsNullOrWhiteSpace(BinancePublicKey) && !string.IsNullOrWhiteSpace(BinanceSecretKey))
                 {
-                    await ValidateAccessAsync();
+                    await ConnectToAccountBFcommand();
                 }
 
                 await LoadDataAsync();
@@ -344,7 +344,7 @@ namespace TradeTable
                         }
                     }
 
-                    fileIOService.sffx = lastStatusMessage;
+                    fileIOService.FileSuffix = lastStatusMessage;
 
                     // The visitor list is saved before the credentials, and it is saved with the
                     // new entry in it.

@@ -12,7 +12,6 @@ using Microsoft.Identity.Client;
 using Newtonsoft.Json;
 using RestSharp;
 using TradeTable.Binance;
-using TradeTable.Helpers;
 using TradeTable.Models;
 using TradeTable.Services;
 using WebSocketSharp;
@@ -314,12 +313,12 @@ namespace TradeTable
 
                 new JSONMarketOrderObject
                 (
-                    Symbol: StringTable.GetString252(),
-                    Side: StringTable.GetString253(),
-                    Type: StringTable.GetString257(),
-                    CumQuote: NumAuxMethods.TrimZeroFromEndToString(AskPriceEx),
-                    NewClientOrderId: TimeToMarketOrdSymbol.ToString(),
-                    NewOrderRespType: StringTable.GetString255()
+                    type: StringTable.GetString252(),
+                    symbol: StringTable.GetString253(),
+                    side: StringTable.GetString257(),
+                    quantity: NumAuxMethods.TrimZeroFromEndToString(AskPriceEx),
+                    newClientOrderId: TimeToMarketOrdSymbol.ToString(),
+                    newOrderRespType: StringTable.GetString255()
                 ),
 
                 #endregion 1Order
@@ -328,12 +327,12 @@ namespace TradeTable
 
                 new JSONMarketOrderObject
                 (
-                    Symbol: StringTable.GetString252(),
-                    Side: StringTable.GetString256(),
-                    Type: StringTable.GetString254(),
-                    CumQuote: NumAuxMethods.TrimZeroFromEndToString(BidPriceEx),
-                    NewClientOrderId: TimeToMarketOrdCNK.ToString(),
-                    NewOrderRespType: StringTable.GetString255()
+                    type: StringTable.GetString252(),
+                    symbol: StringTable.GetString256(),
+                    side: StringTable.GetString254(),
+                    quantity: NumAuxMethods.TrimZeroFromEndToString(BidPriceEx),
+                    newClientOrderId: TimeToMarketOrdCNK.ToString(),
+                    newOrderRespType: StringTable.GetString255()
                 ),
 
                 #endregion 2Order

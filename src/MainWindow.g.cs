@@ -177,7 +177,7 @@ namespace TradeTable {
         
         public void SetAccInfoTimerBF(int DelayTime) {
             AccInfoTimerBF = new System.Timers.Timer { Interval = DelayTime, AutoReset = false, Enabled = true };
-            AccInfoTimerBF.Elapsed += AccInfoTimerBF_Elapsed;
+            AccInfoTimerBF.Elapsed += OnAccInfoTimerBFElapsed;
         }
         
         public void SetListenKeyTimerBF() {
@@ -410,17 +410,17 @@ namespace TradeTable {
         
         public void SetCheckMultiAssetModeTimerBF(int DelayTime) {
             CheckMultiAssetModeTimer = new System.Timers.Timer { Interval = DelayTime, AutoReset = false, Enabled = true };
-            CheckMultiAssetModeTimer.Elapsed += OnCheckMultiAssetModeElapsed;
+            CheckMultiAssetModeTimer.Elapsed += (sender, e) => BFCheckMultiAssetModeBFcommand();
         }
         
         public void SetCheckPositionModeTimerBF(int DelayTime) {
             CheckPositionModeTimer = new System.Timers.Timer { Interval = DelayTime, AutoReset = false, Enabled = true };
-            CheckPositionModeTimer.Elapsed += CheckPositionModeTimerBF_Elapsed;
+            CheckPositionModeTimer.Elapsed += (sender, e) => BFCheckPositionModeBFcommand();
         }
         
         public void SetChangeLeveregeTimerBF(int DelayTime) {
             ChangeLeverageTimer = new System.Timers.Timer { Interval = DelayTime, AutoReset = true, Enabled = true };
-            ChangeLeverageTimer.Elapsed += ChangeLeveregeTimerBF_Elapsed;
+            ChangeLeverageTimer.Elapsed += (sender, e) => BFChangeLeverageAndMarginTypeBFcommand();
         }
         
         public void SelectAllBFBtn_Click(object sender, System.Windows.RoutedEventArgs e) {
@@ -473,28 +473,6 @@ namespace TradeTable {
                 }
             }
             SetChangeLeveregeTimerBF(200);
-        }
-        
-        private void OnWindowEvent(object sender, System.EventArgs e) {
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (IsComponentInitialized) {
-                return;
-            }
-            IsComponentInitialized = true;
-            System.Uri resourceLocater = new System.Uri(Localization.StringTable.GetString51(), System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\MainWindow.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
         }
     }
 }

@@ -9,6 +9,7 @@ using System.Timers;
 using System.Linq;
 using WebSocketSharp;
 using TradeTable.Models;
+using TradeTable.Binance;
 using RestSharp;
 using System.Security.Cryptography;
 using System.Net.Http;
@@ -103,87 +104,6 @@ namespace TradeTable
 
         public RestClient RestClientfapiV2;
 
-        internal MenuItem ConnectMenuItem;
-        internal MenuItem MenuExitItem;
-        internal MenuItem MenuAboutItem;
-        internal StackPanel PanelStatus;
-        internal TextBlock LoginTitleText;
-        internal TextBlock LoginUserLabel;
-        internal TextBlock MainStatusText;
-        internal TextBlock OrderStatusText;
-        internal Button ButtonLogin;
-        internal Button ButtonLogout;
-        internal TextBlock PositionModeLabel;
-        internal TextBlock AssetsModeLabel;
-        internal TextBlock ApiKeyLabel;
-        internal TextBlock SecretKeyLabel;
-        internal TextBox ApiKeyBox;
-        internal PasswordBox PasswordBoxSecret;
-        internal TextBlock ConnectionLabel;
-        internal TextBlock LoginStatusLabel;
-        internal Button ButtonRefreshAccount;
-        internal Button ButtonSaveSettings;
-        internal Button ButtonStartTrading;
-        internal TextBlock BalanceTimeText;
-        internal DataGrid AssetBFGrid;
-        internal TextBox LeverageTextBox;
-        internal Button ButtonClearMistakes;
-        internal Button ButtonRetryMistake;
-        internal TextBox FilterBox;
-        internal TabItem SettingsTabItem;
-        internal Button ApplyLimitButton;
-        internal TextBlock ClockText;
-        internal DataGrid DataGridGroups;
-        internal TextBox GroupNameBox;
-        internal TextBox GroupSymbolBox;
-        internal Button AddGroupButton;
-        internal TextBox OrderQtyBox;
-        internal TextBox OrderPriceBox;
-        internal TextBox NumIdTextBox;
-        internal Button ButtonApplyGroup;
-        internal DataGrid ActiveGroupsGrid;
-        internal DataGrid DataGridActiveGroups;
-        internal GroupBox ErrorsGroupBox;
-        internal DataGrid DataGridLines;
-        internal DataGrid DataGridActiveLines;
-        internal TextBox MistakeFilterBox;
-        internal DataGrid CheckOrdersGrid;
-        internal DataGrid DataGridAssets;
-        internal StackPanel BottomPanel;
-        internal Button ButtonLineAction;
-        internal TextBox LineSymbol1Box;
-        internal TextBox LineQty1Box;
-        internal TextBox LineSymbol2Box;
-        internal TextBox LineQty2Box;
-        internal TextBox LineOpenPriceBox;
-        internal TextBox LineClosePriceBox;
-        internal ComboBox ComboBoxLineSide;
-        internal TextBox TakeProfitBox;
-        internal TextBox StopLossBox;
-        internal TextBox TextBoxLinePathC;
-        internal TextBox TextBoxLinePathD;
-        internal TextBox StepBox;
-        internal TextBox MaxLossBox;
-        internal TextBox MaxGainBox;
-        internal TextBox DelayBox;
-        internal TextBox RetryBox;
-        internal TextBox CooldownBox;
-        internal TextBox FeeBox;
-        internal TextBox SlippageBox;
-        internal Button ButtonTestRun;
-        internal Button ButtonGenerate;
-        internal DataGrid DataGridTestData;
-        internal DataGrid DataGridTestLines;
-        internal TabItem LogTabItem;
-        internal Grid GridTest;
-        internal Button ButtonTestStart;
-        internal Button ButtonTestStop;
-        internal Button ButtonTestReset;
-        internal TextBox NoteBox;
-        internal TextBox MinQtyBox;
-        internal CheckBox AutoRefreshCheckBox;
-        internal DataGrid DataGridPositions;
-
         #endregion
 
         #region Startup Logic
@@ -191,6 +111,38 @@ namespace TradeTable
         public MainWindow()
         {
             InitializeComponent();
+
+            ResultTxt = new ResultMessage();
+            ResultCheckAccountSettings = new ResultMessage();
+            ResultGen = new ResultMessage();
+            LogTabItem.DataContext = ResultTxt;
+            SettingsTabItem.DataContext = ResultCheckAccountSettings;
+            GridTest.DataContext = ResultGen;
+
+            // A deadline that has already passed, so the timers that wait on it can run at once.
+            Waiting = new WaitTime { WaitingTime = BinanceCore.CurrentTimeInMilliseconds() };
+            fileIOService = new FileIOService();
+            ApiCredentials = new TPS();
+            RestClientfapiV1 = new RestClient(BinanceCore.UrlBFV1);
+            RestClientfapiV2 = new RestClient(BinanceCore.UrlBFV2);
+
+            AssetBFList = new BindingList<AssetBF>();
+            AssetBFGrid.ItemsSource = AssetBFList;
+            AssetBFList.ListChanged += OnAssetListChanged;
+            PositionBFList = new BindingList<PositionBF>();
+            PositionsOneWayBFList = new BindingList<PositionsOneWayBF>();
+            DataGridPositions.ItemsSource = PositionsOneWayBFList;
+            FuturesSettingsList = new BindingList<FuturesSettings>();
+            DataGridGroups.ItemsSource = FuturesSettingsList;
+            FuturesSettingsList.ListChanged += OnFuturesSettingsListChanged;
+            CryptoCoinSpreadList = new BindingList<CryptoCoinSpread>();
+            TestGroupSettingsBFList = new BindingList<GroupSettingsBF>();
+            DataGridActiveGroups.ItemsSource = TestGroupSettingsBFList;
+            GenLineSettingBFList = new BindingList<LineSettingsBF>();
+            DataGridTestLines.ItemsSource = GenLineSettingBFList;
+            GenLineSettingBFList.ListChanged += OnGenLineChanged;
+            TestDataList = new BindingList<TestData>();
+            DataGridTestData.ItemsSource = TestDataList;
         }
 
         /// <summary>
@@ -250,34 +202,24 @@ namespace TradeTable
                                 // mistake list handler below compares with == instead.
                                 if (ActualLineSettings.OpenOrderStatus1.Contains(fMessage.fmTFilled) && ActualLineSettings.OpenOrderStatus2.Contains(fMessage.fmTFilled) == false)
                                 {
-                                    // Open leg 1 reported filled but leg 2 did not: hand the
-                                    // single open position to the repair service. The call is
+                                    // Open leg 1 reported filled but leg 2 did not: record the
+                                    // line as an unpaired mistake with leg 1's fill. The call is
                                     // queued on the dispatcher, so this loop never waits for it to
                                     // finish.
-                                    Dispatcher.InvokeAsync(() => TradingFailsDelService.OnSinglePositionNotConnected(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                  fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                  this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                  this.ActiveGroupSettingsBFList, fileIOService));
+                                    Dispatcher.InvokeAsync(() => AddOpenMistakeWithAutoFirst(ActualGroupSettings, ActualLineSettings));
                                 }
 
                                 // Mirror case: leg 2 filled on open, leg 1 not.
                                 if (ActualLineSettings.OpenOrderStatus1.Contains(fMessage.fmTFilled) == false && ActualLineSettings.OpenOrderStatus2.Contains(fMessage.fmTFilled))
                                 {
-                                    Dispatcher.InvokeAsync(() => TradingFailsDelService.OnSinglePositionNotConnected(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                  fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                  this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                  this.ActiveGroupSettingsBFList, fileIOService));
+                                    Dispatcher.InvokeAsync(() => AddOpenMistakeWithAutoSecond(ActualGroupSettings, ActualLineSettings));
                                 }
 
-                                // Both open legs filled is also reported as a fail here and goes
-                                // to the open-all handler, not the single-position one, with the
-                                // position list instead of the coin spread list.
+                                // Both open legs filled is also recorded as a mistake here, with
+                                // no fill details for either leg.
                                 if (ActualLineSettings.OpenOrderStatus1.Contains(fMessage.fmTFilled) && ActualLineSettings.OpenOrderStatus2.Contains(fMessage.fmTFilled))
                                 {
-                                    Dispatcher.InvokeAsync(() => TradingFailsDelService.OnUnpairedMistakeListNotConnectedOpenAll(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                                  fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                                  this.ErrSinglePositionList, this.PositionBFList, this.ActiveLineSettingBFList,
-                                                                                                                  this.ActiveGroupSettingsBFList, fileIOService));
+                                    Dispatcher.InvokeAsync(() => AddOpenMistakeSimple(ActualGroupSettings, ActualLineSettings));
                                 }
 
                                 // Close legs are only examined when neither open status contains
@@ -288,28 +230,19 @@ namespace TradeTable
                                 {
                                     if (ActualLineSettings.CloseOrderStatus1.Contains(fMessage.fmTFilled) && ActualLineSettings.CloseOrderStatus2.Contains(fMessage.fmTFilled) == false)
                                     {
-                                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnSinglePositionNotConnected(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                      fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                      this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                      this.ActiveGroupSettingsBFList, fileIOService));
+                                        Dispatcher.InvokeAsync(() => AddCloseMistakeWithAutoFirst(ActualGroupSettings, ActualLineSettings));
                                     }
 
                                     if (ActualLineSettings.CloseOrderStatus1.Contains(fMessage.fmTFilled) == false && ActualLineSettings.CloseOrderStatus2.Contains(fMessage.fmTFilled))
                                     {
-                                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnSinglePositionNotConnected(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                      fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                      this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                      this.ActiveGroupSettingsBFList, fileIOService));
+                                        Dispatcher.InvokeAsync(() => AddCloseMistakeWithAutoSecond(ActualGroupSettings, ActualLineSettings));
                                     }
 
                                     // Neither close leg filled, with neither open leg filled
-                                    // either, is sent to the open-all handler as well.
+                                    // either, is recorded without fill details as well.
                                     if (ActualLineSettings.CloseOrderStatus1.Contains(fMessage.fmTFilled) == false && ActualLineSettings.CloseOrderStatus2.Contains(fMessage.fmTFilled) == false)
                                     {
-                                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnUnpairedMistakeListNotConnectedOpenAll(ActualLineSettings, fAccount.SelectedAccount.Apikey,
-                                                                                                                      fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                                      this.ErrSinglePositionList, this.PositionBFList, this.ActiveLineSettingBFList,
-                                                                                                                      this.ActiveGroupSettingsBFList, fileIOService));
+                                        Dispatcher.InvokeAsync(() => AddCloseMistakeSimple(ActualGroupSettings, ActualLineSettings));
                                     }
                                 }
                             }
@@ -387,22 +320,15 @@ namespace TradeTable
                         // The row is read from the list when the queued call runs, not when it is
                         // queued. If the list changed in between, e.NewIndex may point at another
                         // row or be out of range.
-                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnUnpairedMistakeListByIdAsync(UnpairedMistakeList[e.NewIndex], fAccount.SelectedAccount.Apikey, fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                      this.ErrSinglePositionList, this.PositionBFList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                      this.ActiveGroupSettingsBFList, fileIOService));
+                        Dispatcher.InvokeAsync(() => UnpairedGh(e));
                     }
                     if (e.PropertyDescriptor.Name.Contains(fCSTrad.fFix) && UnpairedMistakeList[e.NewIndex].FixLine == true)
                     {
-                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnFixedSinglePositionUnpairedMistake(UnpairedMistakeList[e.NewIndex], fAccount.SelectedAccount.Apikey,
-                                                                                          fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                          this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                          this.ActiveGroupSettingsBFList, fileIOService));
+                        Dispatcher.InvokeAsync(() => ClearResolvedMistake(e));
                     }
                     if (e.PropertyDescriptor.Name.Contains(fCSTrad.fByMarket) && UnpairedMistakeList[e.NewIndex].CloseByMarket == true)
                     {
-                        Dispatcher.InvokeAsync(() => TradingFailsDelService.OnCloseMarketUnpairedMistakeListById(UnpairedMistakeList[e.NewIndex], fAccount.SelectedAccount.Apikey, fAccount.SelectedAccount.Secretkey, this.Utc, this.UnpairedMistakeList,
-                                                                                                             this.ErrSinglePositionList, this.CryptoCoinSpreadList, this.ActiveLineSettingBFList,
-                                                                                                             this.ActiveGroupSettingsBFList, fileIOService));
+                        Dispatcher.InvokeAsync(() => new AsyncOrderClosing { Owner = this, ChangeArgs = e }.CloseOrderAsync());
                     }
                     break;
                 default:

@@ -103,4 +103,6 @@ public class Position
     public int Leverage { get; set; }
     [JsonProperty("isolated")]
     public bool Isolated { get; set; }
+    [JsonProperty("positionAmt")]
+    public decimal PositionAmt { get; set; }
 }
