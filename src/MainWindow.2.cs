@@ -225,6 +225,8 @@ namespace TradeTable
 
                 //检查合约资产模式
                 SetCheckMultiAssetModeTimerBF(2000);
+
+                CheckServerTimeBF();
             }
 
             // Also runs on the success path. The lock is released here before the delayed mode

@@ -287,6 +287,7 @@ namespace TradeTable
             {
                 return;
             }
+            ShowAuthResult(authResult);
 
             // Each visitor's stored name is decrypted and compared with the signed-in username. A
             // match clears the flag and stops the loop. A non-match sets it to true and keeps

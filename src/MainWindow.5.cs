@@ -24,14 +24,15 @@ namespace TradeTable
                     var resultPosition =
                         JsonConvert.DeserializeObject<GetPositionModeBFV1>(result.Content);
                     if (resultPosition.DualSidePosition)
-                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = true; });
+                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = true; ShowMainStatusStart(); });
                     else
-                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; });
+                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowMainStatusStop(); });
                 }
                 else
                 {
                     // A failed request leaves the checkbox as it was. Only an exception forces it
                     // off.
+                    Dispatcher.Invoke(() => { ShowMainStatusError(); });
                     ResultCheckAccountSettings.ResultMessage = result.ErrorMessage + StringTable.GetString17()
                                                                                    + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();
                 }
@@ -40,7 +41,7 @@ namespace TradeTable
             {
                 // On an exception the box is unchecked, so it shows one-way mode even though the
                 // real mode is unknown.
-                Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; });
+                Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowMainStatusError(); });
 
                 ResultCheckAccountSettings.ResultMessage = e.Message + StringTable.GetString17()
                                                                      + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();

@@ -26,13 +26,14 @@ namespace TradeTable
                         JsonConvert.DeserializeObject<GetMultiAssetsModeBFV1>(result.Content);
 
                     if (resultMultiAsset.MultiAssetsMargin)
-                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = true; });
+                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = true; ShowFirstOrderStatus(); });
                     else
-                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; });
+                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; RefreshStatusText(); });
                 }
                 else
                 {
                     // A failed request leaves the checkbox unchanged. Only an exception clears it.
+                    Dispatcher.Invoke(() => { ShowThirdOrderStatus(); });
                     ResultCheckAccountSettings.ResultMessage = result.ErrorMessage + StringTable.GetString17()
                                                                                    + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();
                 }
@@ -41,7 +42,7 @@ namespace TradeTable
             {
                 // On an exception the box is unchecked, which shows single-asset mode even though
                 // the real mode is unknown.
-                Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; });
+                Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; ShowThirdOrderStatus(); });
 
                 ResultCheckAccountSettings.ResultMessage = e.Message + StringTable.GetString17()
                                                                      + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();

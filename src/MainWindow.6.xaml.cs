@@ -146,6 +146,9 @@ namespace TradeTable
             }
             DataGridLines.ItemsSource = UnpairedMistakeList;
             UnpairedMistakeList.ListChanged += OnUnpairedMistakeListChanged;
+
+            TestDataList = fileIOService.LoadTestDataListEncrypt(AES.Key, AES.IV);
+            DataGridTestData.ItemsSource = TestDataList;
         }
 
         private async void BinanceEvents()

@@ -214,6 +214,16 @@ namespace TradeTable
                         {
                             System.Windows.MessageBox.Show(ex.Message);
                         }
+
+                        try
+                        {
+                            fileIOService.SaveTestDataListEncrypt(TestDataList, AES.Key, AES.IV);
+                            await fileIOService.SaveUnpairedMistakeListEncryptAsync(UnpairedMistakeList, AES.Key, AES.IV);
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Windows.MessageBox.Show(ex.Message);
+                        }
                     }
                 }
                 catch (MsalException)
@@ -245,6 +255,15 @@ namespace TradeTable
                 try
                 {
                     fileIOService.SaveDataActiveGroupSettingsBFListEncrypt(ActiveGroupSettingsBFList, AES.Key, AES.IV);
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                }
+
+                try
+                {
+                    fileIOService.SaveTestDataListEncrypt(TestDataList, AES.Key, AES.IV);
                 }
                 catch (Exception ex)
                 {
@@ -289,6 +308,15 @@ namespace TradeTable
             // AES.IV; Clear zeroes the key material before the object is disposed.
             if (AES != null)
             {
+                try
+                {
+                    await fileIOService.SaveUnpairedMistakeListEncryptAsync(UnpairedMistakeList, AES.Key, AES.IV);
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                }
+
                 AES.Clear();
                 AES.Dispose();
             }

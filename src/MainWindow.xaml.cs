@@ -143,6 +143,13 @@ namespace TradeTable
             GenLineSettingBFList.ListChanged += OnGenLineChanged;
             TestDataList = new BindingList<TestData>();
             DataGridTestData.ItemsSource = TestDataList;
+
+            // Click, unlike Checked and Unchecked, is raised only by the user, after the box has
+            // already toggled; the mode checks set the boxes without asking for a change.
+            ckbPostionModeSwitchBF.Click += (sender, e) => ChangePositionModeBF();
+            ckbAssetModeSwitchBF.Click += (sender, e) => ChangeMultiAssetsModeBF();
+            ButtonTestRun.Click += (sender, e) => PostMarketBatchTestExAsync();
+            ButtonTestReset.Click += (sender, e) => PTDT();
         }
 
         /// <summary>
