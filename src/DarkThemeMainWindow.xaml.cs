@@ -489,9 +489,9 @@ namespace TradeTable
                 NewGroup.StartPrice = NumAuxMethods.TrimZeroFromEnd(decStartPrice);
                 NewGroup.EndPrice = NumAuxMethods.TrimZeroFromEnd(decEndPrice);
                 NewGroup.StopLoss = NumAuxMethods.TrimZeroFromEnd(decStopLoss);
-                NewGroup.LineСount = intLeverage;
+                NewGroup.LineСount = intLineСount;
                 NewGroup.LotRatio = decLotRatio;
-                NewGroup.Leverage = intLineСount;
+                NewGroup.Leverage = intLeverage;
                 NewGroup.Fee = sum;
                 NewGroup.StepPrice = NumAuxMethods.TrimZeroFromEnd(decStepPrice);
                 NewGroup.NoLossPrice = NumAuxMethods.TrimZeroFromEnd(decNoLossPrice);

@@ -766,8 +766,9 @@ namespace TradeTable.Services
                                         item2.Busy = true;
                                         item2.CloseOrderId1 = CloseOrderId;
                                         item2.CloseOrderId2 = CloseOrderId + 1;
-                                        item2.CloseExpectedPrice1 = BidPriceSymbol1;
-                                        item2.CloseExpectedPrice2 = AskPriceSymbol2;
+                                        // A short close buys leg 1 back at the ask and sells leg 2 at the bid.
+                                        item2.CloseExpectedPrice1 = AskPriceSymbol1;
+                                        item2.CloseExpectedPrice2 = BidPriceSymbol2;
                                         //Control Response
                                         int R2 = -1;
                                         int R1 = -1;
@@ -864,8 +865,8 @@ namespace TradeTable.Services
                                         item2.Busy = true;
                                         item2.CloseOrderId1 = CloseOrderId;
                                         item2.CloseOrderId2 = CloseOrderId + 1;
-                                        item2.CloseExpectedPrice1 = BidPriceSymbol1;
-                                        item2.CloseExpectedPrice2 = AskPriceSymbol2;
+                                        item2.CloseExpectedPrice1 = AskPriceSymbol1;
+                                        item2.CloseExpectedPrice2 = BidPriceSymbol2;
                                         //Control Response
                                         int R2 = -1;
                                         int R1 = -1;
@@ -962,8 +963,8 @@ namespace TradeTable.Services
                                         item2.Busy = true;
                                         item2.CloseOrderId1 = CloseOrderId;
                                         item2.CloseOrderId2 = CloseOrderId + 1;
-                                        item2.CloseExpectedPrice1 = BidPriceSymbol1;
-                                        item2.CloseExpectedPrice2 = AskPriceSymbol2;
+                                        item2.CloseExpectedPrice1 = AskPriceSymbol1;
+                                        item2.CloseExpectedPrice2 = BidPriceSymbol2;
                                         //Control Response
                                         int R2 = -1;
                                         int R1 = -1;

@@ -178,9 +178,15 @@ namespace TradeTable.Tests
             Assert.Equal(5.2m, line.LineTakeProfit);
             Assert.Equal(-0.2m, line.LinePnL);
 
+            group.TestMode = false;
+            using var server = Exchange("[{\"symbol\":\"BTCUSDT\",\"orderId\":51,\"avgPrice\":\"95\",\"status\":\"FILLED\"},{\"symbol\":\"ETHUSDT\",\"orderId\":52,\"avgPrice\":\"45\",\"status\":\"FILLED\"}]");
             await Tick(group, 5.1m, 4.9m);
 
+            Assert.Equal(new[] { line.CloseSide1.ToUpper(), line.CloseSide2.ToUpper() }, SentOrders(server).Select(o => (string)o["side"]));
             Assert.False(line.InPosition);
+            // Buying leg 1 back takes its ask, selling leg 2 its bid.
+            Assert.Equal((101m, 45m), (line.CloseExpectedPrice1, line.CloseExpectedPrice2));
+            Assert.Equal(5m, line.RealClosePrice);
             Assert.Equal(9.2m, line.NextPriceIndex);
             Assert.Equal(15m, line.ActualStopLoss);
         }
