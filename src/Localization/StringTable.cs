@@ -33,7 +33,6 @@ namespace Localization
         public static string GetString48() => nameof(GetString48);
         public static string GetString49() => nameof(GetString49);
         public static string GetString50() => nameof(GetString50);
-        public static string GetString51() => nameof(GetString51);
         public static string GetString52() => nameof(GetString52);
         public static string GetString53() => nameof(GetString53);
         public static string GetString54() => nameof(GetString54);
