@@ -170,7 +170,7 @@ namespace TradeTable
                     AUser = false;
                     if (WsSeveralFut != null && WsSeveralFut.IsAlive)
                     {
-                        WsSeveralFut.CloseAsync();
+                        WsSeveralFut.Close();
                     }
                     ConnectMenuItem.IsChecked = false;
                     ConnectMenuItem.Visibility = Visibility.Collapsed;
@@ -264,6 +264,9 @@ namespace TradeTable
                 try
                 {
                     fileIOService.SaveTestDataListEncrypt(TestDataList, AES.Key, AES.IV);
+                    // Run off the UI thread and waited for, so the save ends before the window
+                    // closes and its continuation cannot wait on the blocked dispatcher.
+                    Task.Run(() => fileIOService.SaveUnpairedMistakeListEncryptAsync(UnpairedMistakeList, AES.Key, AES.IV)).Wait();
                 }
                 catch (Exception ex)
                 {
@@ -273,7 +276,7 @@ namespace TradeTable
 
             if (WsSeveralFut != null && WsSeveralFut.IsAlive)
             {
-                WsSeveralFut.CloseAsync();
+                WsSeveralFut.Close();
             }
 
             if (ListenKeyTimerBF != null)
@@ -288,7 +291,7 @@ namespace TradeTable
 
             if (WsUserDataBF != null && WsUserDataBF.IsAlive)
             {
-                WsUserDataBF.CloseAsync();
+                WsUserDataBF.Close();
             }
 
             if (ApiCredentials != null)
@@ -308,15 +311,6 @@ namespace TradeTable
             // AES.IV; Clear zeroes the key material before the object is disposed.
             if (AES != null)
             {
-                try
-                {
-                    await fileIOService.SaveUnpairedMistakeListEncryptAsync(UnpairedMistakeList, AES.Key, AES.IV);
-                }
-                catch (Exception ex)
-                {
-                    System.Windows.MessageBox.Show(ex.Message);
-                }
-
                 AES.Clear();
                 AES.Dispose();
             }

@@ -31,6 +31,9 @@ namespace TradeTable
         /// </summary>
         private void OnSeveralFuturesMessage(object sender, MessageEventArgs e)
         {
+            // The stream is opened with EmitOnPing, so its pings arrive here too.
+            if (e.IsPing) return;
+
             BookTickerBF ticker = JsonConvert.DeserializeObject<BookTickerStreamBF>(e.Data).Data;
 
             Dispatcher.InvokeAsync(async () =>

@@ -101,7 +101,7 @@ namespace TradeTable {
         
         private void OnSeveralFuturesClosing(object sender, System.Windows.RoutedEventArgs e) {
             if (WsSeveralFut != null && WsSeveralFut.IsAlive) {
-                WsSeveralFut.CloseAsync(WebSocketSharp.CloseStatusCode.Normal, Localization.StringTable.GetString41());
+                WsSeveralFut.Close(WebSocketSharp.CloseStatusCode.Normal, Localization.StringTable.GetString41());
             }
         }
         
@@ -143,7 +143,7 @@ namespace TradeTable {
         
         public WebSocketSharp.WebSocket ConnectToBinanceSeveralFuturesStream(string TiketsList) {
             WsSeveralFut = new WebSocketSharp.WebSocket(Localization.StringTable.GetString43() + TiketsList);
-            WsSeveralFut.ConnectAsync();
+            WsSeveralFut.Connect();
             WsSeveralFut.OnMessage += OnSeveralFuturesMessage;
             WsSeveralFut.OnClose += OnSeveralFuturesSocketClosed;
             WsSeveralFut.EmitOnPing = true;
@@ -155,7 +155,7 @@ namespace TradeTable {
         
         public WebSocketSharp.WebSocket ConnectWebSocketUserDataStreamBF(string ListenKey) {
             WsUserDataBF = new WebSocketSharp.WebSocket(Localization.StringTable.GetString44() + ListenKey);
-            WsUserDataBF.ConnectAsync();
+            WsUserDataBF.Connect();
             WsUserDataBF.OnMessage += WsUserDataBF_OnMessage;
             WsUserDataBF.OnClose += OnUserDataSocketClosed;
             return WsUserDataBF;

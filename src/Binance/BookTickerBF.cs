@@ -11,11 +11,13 @@ public class BookTickerStreamBF
 }
 
 /// <summary>
-/// Best bid and ask of one symbol. "b" and "B", "a" and "A" differ only by case and are mapped
-/// each to its own property.
+/// Best bid and ask of one symbol. "b" and "B", "a" and "A", "e" and "E" differ only by case and
+/// are mapped each to its own property; without "e", its text would be read into EventTime.
 /// </summary>
 public class BookTickerBF
 {
+    [JsonProperty("e")]
+    public string EventType { get; set; }
     [JsonProperty("s")]
     public string Symbol { get; set; }
     [JsonProperty("b")]

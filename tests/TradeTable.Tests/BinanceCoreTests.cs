@@ -4,6 +4,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using RestSharp;
 using TradeTable.Binance;
 using Xunit;
@@ -59,6 +60,14 @@ namespace TradeTable.Tests
 
             Assert.StartsWith("/fapi/v1/batchOrders?batchOrders=", requests[2].RawUrl);
             AssertSigned(requests[2].RawUrl, "test-secret");
+        }
+
+        [Fact]
+        public void BookTickerMessageKeepsItsCaseDistinctFieldsApart()
+        {
+            var ticker = JsonConvert.DeserializeObject<BookTickerStreamBF>("{\"stream\":\"btcusdt@bookTicker\",\"data\":{\"e\":\"bookTicker\",\"u\":400900217,\"E\":1568014460893,\"T\":1568014460891,\"s\":\"BTCUSDT\",\"b\":\"25.3519\",\"B\":\"31.21\",\"a\":\"25.3652\",\"A\":\"40.66\"}}").Data;
+
+            Assert.Equal(("BTCUSDT", 25.3519m, 31.21m, 25.3652m, 40.66m, 1568014460893L), (ticker.Symbol, ticker.BidPrice, ticker.BidQty, ticker.AskPrice, ticker.AskQty, ticker.EventTime));
         }
 
         [Fact]
