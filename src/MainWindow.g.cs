@@ -143,6 +143,7 @@ namespace TradeTable {
         
         public WebSocketSharp.WebSocket ConnectToBinanceSeveralFuturesStream(string TiketsList) {
             WsSeveralFut = new WebSocketSharp.WebSocket(Localization.StringTable.GetString43() + TiketsList);
+            WsSeveralFut.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
             WsSeveralFut.Connect();
             WsSeveralFut.OnMessage += OnSeveralFuturesMessage;
             WsSeveralFut.OnClose += OnSeveralFuturesSocketClosed;
@@ -155,6 +156,7 @@ namespace TradeTable {
         
         public WebSocketSharp.WebSocket ConnectWebSocketUserDataStreamBF(string ListenKey) {
             WsUserDataBF = new WebSocketSharp.WebSocket(Localization.StringTable.GetString44() + ListenKey);
+            WsUserDataBF.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
             WsUserDataBF.Connect();
             WsUserDataBF.OnMessage += WsUserDataBF_OnMessage;
             WsUserDataBF.OnClose += OnUserDataSocketClosed;
