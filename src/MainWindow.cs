@@ -50,7 +50,7 @@ namespace TradeTable
 
                 // The loop stops at the first row that needs any change. It only goes on to the
                 // next row when nothing differs.
-                if (!isLeverage || isMarginType) break;
+                if (isMarginType) break;
 
                 if (isLeverage && !isMarginType)
                 {

@@ -152,6 +152,7 @@ namespace TradeTable {
         }
         
         private void OnSeveralFuturesSocketClosed(object sender, WebSocketSharp.CloseEventArgs e) {
+            Dispatcher.Invoke(() => ConnectMenuItem.IsChecked = false);
         }
         
         public WebSocketSharp.WebSocket ConnectWebSocketUserDataStreamBF(string ListenKey) {
@@ -164,6 +165,7 @@ namespace TradeTable {
         }
         
         private void OnUserDataSocketClosed(object sender, WebSocketSharp.CloseEventArgs e) {
+            WsUserDataBF = null;
         }
         
         public void WsUserDataBF_OnMessage(object sender, WebSocketSharp.MessageEventArgs e) {
@@ -284,7 +286,7 @@ namespace TradeTable {
             } else {
                 OrderPriceBox.Text = Localization.StringTable.GetString47();
             }
-            if (firstSymbolValid && secondSymbolValid && firstRatioValid && secondRatioValid && CryptoCoinSpreadList.Count <= 5) {
+            if (firstSymbolValid && secondSymbolValid && firstRatioValid && secondRatioValid && CryptoCoinSpreadList.Count < 5) {
                 if (ConnectMenuItem.IsChecked) {
                     ConnectMenuItem.IsChecked = false;
                     CryptoCoinSpreadList.Add(new TradeTable.Models.CryptoCoinSpread {
