@@ -234,7 +234,8 @@ namespace TradeTable
                 strError += StringTable.GetString282();
             }
 
-            // These integers accept no sign, so negative input fails to parse. Zero still passes.
+            // These integers accept no sign, so negative input fails to parse. A line count of zero
+            // still passes; a leverage of zero is rejected, since each line's margin divides by it.
             if (int.TryParse(StepBox.Text, System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite,
                 System.Globalization.CultureInfo.InvariantCulture, out int intLineСountOut))
             {
@@ -247,7 +248,7 @@ namespace TradeTable
             }
 
             if (int.TryParse(MaxLossBox.Text, System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite,
-                System.Globalization.CultureInfo.InvariantCulture, out int intLeverageOut))
+                System.Globalization.CultureInfo.InvariantCulture, out int intLeverageOut) && intLeverageOut > 0)
             {
                 intLeverage = intLeverageOut;
                 blLeverageGood = true;
@@ -258,10 +259,11 @@ namespace TradeTable
             }
 
             // Step, no-loss and slippage accept no sign, so negative input is rejected here. Zero
-            // is accepted.
+            // is accepted for no-loss and slippage; a step of zero is rejected, since the line's
+            // path count divides by it.
             if (decimal.TryParse(RetryBox.Text, System.Globalization.NumberStyles.AllowLeadingWhite |
                 System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowDecimalPoint,
-                System.Globalization.CultureInfo.InvariantCulture, out decimal decStepPriceOut))
+                System.Globalization.CultureInfo.InvariantCulture, out decimal decStepPriceOut) && decStepPriceOut > 0)
             {
                 decStepPrice = decStepPriceOut;
                 blStepPriceGood = true;
@@ -415,8 +417,7 @@ namespace TradeTable
                     blAllGood = false;
                 }
 
-                // A step of 0 is let through here. Only a positive step up to one fee (0.12 in the
-                // example) is rejected.
+                // A positive step up to one fee (0.12 in the example) is rejected.
                 if (sum > 0 && decStepPrice > 0 && decStepPrice <= sum)
                 {
                     ResultGen.ResultMessage = StringTable.GetString297() + ResultGen.ResultMessage;

@@ -87,6 +87,9 @@ namespace TradeTable
                 ConnectMenuItem.Visibility = Visibility.Visible;
 
                 //更新合约持仓数据
+                // The list is cleared and rebuilt, not merged, so rows for closed positions
+                // are dropped.
+                FuturesSettingsList.Clear();
                 if (accountInfo.Positions.Count() > 0)
                 {
                     var futuresSettings = accountInfo.Positions.Select(position => new FuturesSettings()
@@ -101,9 +104,6 @@ namespace TradeTable
                         PositionSideConverter = position.Symbol + StringTable.GetString264()
                     }).OrderBy(x => x.Symbol);
 
-                    // The list is cleared and rebuilt, not merged, so rows for closed positions
-                    // are dropped.
-                    FuturesSettingsList.Clear();
                     var num = 1;
                     foreach (var item in futuresSettings)
                     {

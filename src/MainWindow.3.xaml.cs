@@ -51,9 +51,8 @@ namespace TradeTable
                     // The symbol is upper-cased before the query. The reply is matched by client
                     // order id, not by symbol.
                     var ResponseAll = await BinanceCore.CheckAllOrderBFV1forClientAsync(UnpairedMistakeList[NewIndex].Symbol1.ToUpper(), RestClientfapiV1);
-                    // An unsuccessful response that throws nothing leaves FlagCheckBuy false with
-                    // FlagCheckFill still true. It is then handled like an order the exchange
-                    // never saw, and the other leg is queued for closing.
+                    // An unsuccessful response that throws nothing is handled like a thrown query,
+                    // so it is never taken for an order the exchange did not see.
                     if (ResponseAll.IsSuccessful)
                     {
                         CheckAllFutOrders = JsonConvert.DeserializeObject<List<CheckOrderBF>>(ResponseAll.Content);
@@ -74,6 +73,11 @@ namespace TradeTable
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        FlagCheckFill = false;
+                        UnpairedMistakeList[NewIndex].CheckOrder = false;
                     }
                 }
                 catch (Exception ex)
@@ -195,6 +199,10 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill = false;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -301,6 +309,10 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill1 = false;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -325,13 +337,17 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill2 = false;
+                    }
                 }
                 catch (Exception ex)
                 {
                     FlagCheckFill2 = false;
                     ResultTxt.ResultMessage = "Ошибка: Нет связи! Счёт не выделен " + UnpairedMistakeList[NewIndex].OpenOrderId2.ToString() + "; Exception: " + ex.ToString() + "\n" + ResultTxt.ResultMessage + "\n";
                 }
-                // Outcomes are decided only if both queries completed without throwing. The four
+                // Outcomes are decided only if both queries succeeded. The four
                 // branches cover every combination of found and not found, so at most one of them
                 // removes the entry.
                 if (FlagCheckFill1 && FlagCheckFill2 && (ActiveGroupSettingsBFList.Count() > 0))
@@ -481,7 +497,7 @@ namespace TradeTable
                         ResultTxt.ResultMessage = "Отключен: Ошибка выставления ордеров" + "\n" + ResultTxt.ResultMessage + "\n";
                     }
                 }
-                // If either query threw, no outcome above ran and the entry stays for a later
+                // If either query failed, no outcome above ran and the entry stays for a later
                 // check. This message is then added in front of the log.
                 if (!FlagCheckFill1 || !FlagCheckFill2)
                 {
@@ -514,6 +530,11 @@ namespace TradeTable
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        FlagCheckFill = false;
+                        UnpairedMistakeList[NewIndex].CheckOrder = false;
                     }
                 }
                 catch (Exception ex)
@@ -618,6 +639,10 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill = false;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -721,6 +746,10 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill1 = false;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -745,13 +774,17 @@ namespace TradeTable
                             }
                         }
                     }
+                    else
+                    {
+                        FlagCheckFill2 = false;
+                    }
                 }
                 catch (Exception ex)
                 {
                     FlagCheckFill2 = false;
                     ResultTxt.ResultMessage = "Ошибка: Нет связи! Счёт не выделен " + UnpairedMistakeList[NewIndex].CloseOrderId2.ToString() + "; Exception: " + ex.ToString() + "\n" + ResultTxt.ResultMessage + "\n";
                 }
-                // As in the open case, an outcome is chosen only if both queries completed.
+                // As in the open case, an outcome is chosen only if both queries succeeded.
                 // Exactly one of the four found and not-found branches runs.
                 if (FlagCheckFill1 && FlagCheckFill2 && (ActiveGroupSettingsBFList.Count() > 0))
                 {
@@ -866,7 +899,7 @@ namespace TradeTable
                         if (UnpairedMistakeList.Count == 0) Fails.Detected = false;
                     }
                     // Neither close order is on the exchange, so the position is taken as still
-                    // open. Open-side fields are cleared, and unlike every other branch the line
+                    // open. Close-side fields are cleared, and unlike every other branch the line
                     // is set back to InPosition true and Enable true.
                     if (!FlagCheckBuy && !FlagCheckSell)
                     {
@@ -878,16 +911,16 @@ namespace TradeTable
                                 {
                                     if (itemLine.LineId == UnpairedMistakeList[NewIndex].LineId)
                                     {
-                                        itemLine.OpenOrderId1 = 0;
-                                        itemLine.OpenOrderId2 = 0;
-                                        itemLine.OpenExpectedPrice1 = decimal.Zero;
-                                        itemLine.OpenExpectedPrice2 = decimal.Zero;
-                                        itemLine.OpenOrderStatus1 = string.Empty;
-                                        itemLine.OpenOrderStatus2 = string.Empty;
-                                        itemLine.OpenCode1 = 0;
-                                        itemLine.OpenCode2 = 0;
-                                        itemLine.OpenCodeMsg1 = string.Empty;
-                                        itemLine.OpenCodeMsg2 = string.Empty;
+                                        itemLine.CloseOrderId1 = 0;
+                                        itemLine.CloseOrderId2 = 0;
+                                        itemLine.CloseExpectedPrice1 = decimal.Zero;
+                                        itemLine.CloseExpectedPrice2 = decimal.Zero;
+                                        itemLine.CloseOrderStatus1 = string.Empty;
+                                        itemLine.CloseOrderStatus2 = string.Empty;
+                                        itemLine.CloseCode1 = 0;
+                                        itemLine.CloseCode2 = 0;
+                                        itemLine.CloseCodeMsg1 = string.Empty;
+                                        itemLine.CloseCodeMsg2 = string.Empty;
                                         itemLine.InPosition = true;
                                         itemLine.Busy = false;
                                         itemLine.Enable = true;
@@ -900,7 +933,7 @@ namespace TradeTable
                         ResultTxt.ResultMessage = "Отключен: Ошибка выставления ордеров" + "\n" + ResultTxt.ResultMessage + "\n";
                     }
                 }
-                // Either close query threw, so the entry is kept and only this message is logged.
+                // Either close query failed, so the entry is kept and only this message is logged.
                 if (!FlagCheckFill1 || !FlagCheckFill2)
                 {
                     ResultTxt.ResultMessage = Localization.StringTable.GetString459() + ResultTxt.ResultMessage + "\n";

@@ -151,8 +151,8 @@ namespace TradeTable
         #endregion AccountNStratUserControl_Event
 
         /// <summary>
-        /// Signs out only the first cached account; any MsalException from the lookup's removal
-        /// step is swallowed, leaving the UI and saved data as they were.
+        /// Signs out only the first cached account; an MsalException from the removal step is
+        /// shown, leaving the UI and saved data as they were.
         /// </summary>
         private async void Logout_Click(object sender, RoutedEventArgs e)
         {
@@ -226,13 +226,14 @@ namespace TradeTable
                         }
                     }
                 }
-                catch (MsalException)
+                catch (MsalException ex)
                 {
+                    System.Windows.MessageBox.Show(ex.Message);
                 }
             }
         }
 
-        private async void Window_Closing(object sender, CancelEventArgs e)
+        private void Window_Closing(object sender, CancelEventArgs e)
         {
             // The REST clients are disposed first, so no request may be issued on them from this
             // handler afterwards.
@@ -299,7 +300,9 @@ namespace TradeTable
                 string SetBFJson = JsonConvert.SerializeObject(ApiCredentials);
                 try
                 {
-                    await fileIOService.SaveDataSetBFAsync(SetBFJson);
+                    // Waited for off the UI thread like the save above, so the handler does not
+                    // return and let the window close before the credentials are written.
+                    Task.Run(() => fileIOService.SaveDataSetBFAsync(SetBFJson)).Wait();
                 }
                 catch (Exception ex)
                 {

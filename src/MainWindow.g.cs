@@ -50,7 +50,7 @@ namespace TradeTable {
                 }
             }
             for (int index = spreads.Count - 1; index >= 0; index--) {
-                if (!spreads[index].GoodRow) {
+                if (!spreads[index].GoodRow && (spreads[index].Symbol1 == null || spreads[index].Symbol2 == null)) {
                     spreads.RemoveAt(index);
                 }
             }
@@ -431,9 +431,9 @@ namespace TradeTable {
             if (StopActionsToChangAccountSettings) {
                 return;
             }
-            bool allSelected = false;
+            bool allSelected = true;
             foreach (TradeTable.Models.FuturesSettings setting in FuturesSettingsList) {
-                allSelected = !(setting != null && !setting.AllSelectedBF);
+                allSelected &= !(setting != null && !setting.AllSelectedBF);
             }
             foreach (TradeTable.Models.FuturesSettings setting in FuturesSettingsList) {
                 if (setting == null) {

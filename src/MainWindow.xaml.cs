@@ -172,10 +172,10 @@ namespace TradeTable
         /// </summary>
         public async Task<string> GetHttpContentWithToken(string url, string token)
         {
-            var httpClient = new System.Net.Http.HttpClient();
-            var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
+            using var httpClient = new System.Net.Http.HttpClient();
+            using var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
             req.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-            var response = await httpClient.SendAsync(req);
+            using var response = await httpClient.SendAsync(req);
             var content = await response.Content.ReadAsStringAsync();
             return content;
         }
