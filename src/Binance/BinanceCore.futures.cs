@@ -99,7 +99,7 @@ namespace TradeTable.Binance
 
             // A new RestClient is built per call from UrlBFV1, unlike the "forClient" variants
             // that reuse a caller-supplied client.
-            var client = new RestClient(UrlBFV1);
+            using var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/order/test", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             request.AddQueryParameter("symbol", symbol, encode: true);
@@ -125,12 +125,11 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/batchOrders", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("batchOrders", batchOrders, encode: true);
+            request.AddQueryParameter("batchOrders", Uri.EscapeDataString(batchOrders), encode: false);
             request.AddQueryParameter("timestamp", timestampString, encode: true);
             // The signed string must match the bytes the server receives, so batchOrders is
-            // URL-encoded here before signing while the raw JSON is passed to AddQueryParameter
-            // for RestSharp to encode; if the two encodings differ, the signature check fails.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("batchOrders=" + WebSocketSharp.Ext.UrlEncode(batchOrders) + "&timestamp=" + timestampString), encode: true);
+            // URL-encoded once here and the same text is both sent, unencoded again, and signed.
+            request.AddQueryParameter("signature", SignatureBinanceFutures("batchOrders=" + Uri.EscapeDataString(batchOrders) + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         // Crear nueva orden market
@@ -141,7 +140,7 @@ namespace TradeTable.Binance
             quantity = quantity.ToString();
             long timestamp = CurrentTimeInMilliseconds();
             string timestampString = timestamp.ToString();
-            var client = new RestClient(UrlBFV1);
+            using var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/order", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             request.AddQueryParameter("symbol", symbol, encode: true);
@@ -180,7 +179,7 @@ namespace TradeTable.Binance
         {
             long timestamp = CurrentTimeInMilliseconds();
             string timestampString = timestamp.ToString();
-            var client = new RestClient(UrlBFV2);
+            using var client = new RestClient(UrlBFV2);
             var request = new RestRequest("/v2/balance", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             request.AddParameter("timestamp", timestampString, encode: true);
@@ -214,7 +213,7 @@ namespace TradeTable.Binance
         public static async Task<RestResponse> ExchangeInfoBFV1Async()
         {
 
-            var client = new RestClient(UrlBFV1);
+            using var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/exchangeInfo", Method.Get);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             RestResponse response = await client.ExecuteGetAsync(request);
@@ -261,7 +260,7 @@ namespace TradeTable.Binance
         //Mantener escuchador de datos de usuario
         public static async Task<bool> KeepAliveUserDataStreamBFAsync()
         {
-            var client = new RestClient(UrlBFV1);
+            using var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/listenKey", Method.Put);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
             var response = await client.ExecutePutAsync(request);
@@ -278,7 +277,7 @@ namespace TradeTable.Binance
         // Cerrar el escuchador del datastreaming
         public static async Task<bool> CloseUserDataStreamBFAsync()
         {
-            var client = new RestClient(UrlBFV1);
+            using var client = new RestClient(UrlBFV1);
             var request = new RestRequest("/v1/listenKey", Method.Delete);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
 
@@ -309,11 +308,10 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/positionSide/dual", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("dualSidePosition", dualSidePosition.ToString(), encode: true);
+            request.AddQueryParameter("dualSidePosition", dualSidePosition.ToString().ToLower(), encode: true);
             request.AddQueryParameter("timestamp", timestampString, encode: true);
-            // bool.ToString() yields "True" or "False"; the same text is sent and signed, so both
-            // sides agree whatever casing the server expects.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("dualSidePosition=" + dualSidePosition.ToString() + "&timestamp=" + timestampString), encode: true);
+            // The exchange takes "true" or "false" in lower case; the same text is sent and signed.
+            request.AddQueryParameter("signature", SignatureBinanceFutures("dualSidePosition=" + dualSidePosition.ToString().ToLower() + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         // Obt multi-assets mode para cliente
@@ -334,11 +332,11 @@ namespace TradeTable.Binance
             string timestampString = timestamp.ToString();
             var request = new RestRequest("/v1/multiAssetsMargin", Method.Post);
             request.AddHeader("X-MBX-APIKEY", PublicKeyBF);
-            request.AddQueryParameter("multiAssetsMargin", multiAssetsMargin.ToString(), encode: true);
+            request.AddQueryParameter("multiAssetsMargin", multiAssetsMargin.ToString().ToLower(), encode: true);
             request.AddQueryParameter("timestamp", timestampString, encode: true);
-            // Same rule as the position mode call: the capitalized bool text is both sent and
+            // Same rule as the position mode call: the lower-case bool text is both sent and
             // signed.
-            request.AddQueryParameter("signature", SignatureBinanceFutures("multiAssetsMargin=" + multiAssetsMargin.ToString() + "&timestamp=" + timestampString), encode: true);
+            request.AddQueryParameter("signature", SignatureBinanceFutures("multiAssetsMargin=" + multiAssetsMargin.ToString().ToLower() + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
         //Change margin Type

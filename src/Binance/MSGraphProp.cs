@@ -9,7 +9,7 @@ namespace TradeTable.Binance
     public class MSGraphProp
     {
         private string _dataContext;
-        private string _businessPhones;
+        private string[] _businessPhones;
         private string _displayName;
         private string _givenName;
         private string _jobTitle;
@@ -38,8 +38,8 @@ namespace TradeTable.Binance
         /// The attribute text must match the JSON key character for character to bind without
         /// relying on the fallback lookup.
         /// </summary>
-        [JsonProperty("businessPhones ")]
-        public string BusinessPhones
+        [JsonProperty("businessPhones")]
+        public string[] BusinessPhones
         {
             get { return _businessPhones; }
             set

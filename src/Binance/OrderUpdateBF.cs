@@ -93,7 +93,7 @@ namespace TradeTable.Binance
         private string _commissionAsset;
         private decimal _commission;
         private long _orderTradeTime;
-        private int _tradeId;
+        private long _tradeId;
         private decimal _bidsNotional;
         private decimal _askNotional;
         private bool _makerSide;
@@ -296,11 +296,10 @@ namespace TradeTable.Binance
             }
         }
         /// <summary>
-        /// The trade id is stored as an int, so any incoming value must fit in the Int32 range to
-        /// deserialize.
+        /// The trade id is stored as a long, since ids on busy pairs pass the Int32 range.
         /// </summary>
         [JsonProperty("t")]
-        public int TradeId
+        public long TradeId
         {
             get { return _tradeId; }
             set

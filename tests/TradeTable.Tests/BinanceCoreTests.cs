@@ -46,7 +46,7 @@ namespace TradeTable.Tests
 
             await BinanceCore.PostMarketNewOrderBFforClientAsync("btcusdt", "BUY", "0.5", "123", client);
             await BinanceCore.AccountInfoBFV2forClientAsync(client);
-            await BinanceCore.PostMarketNewBatchOrdersBFforClientAsync("[{\"symbol\":\"BTCUSDT\",\"side\":\"BUY\"}]", client);
+            await BinanceCore.PostMarketNewBatchOrdersBFforClientAsync("[{\"symbol\":\"BTCUSDT\", \"side\":\"BUY\"}]", client);
 
             var requests = server.Requests.ToArray();
             Assert.Equal("POST", requests[0].Method);
@@ -60,6 +60,33 @@ namespace TradeTable.Tests
 
             Assert.StartsWith("/fapi/v1/batchOrders?batchOrders=", requests[2].RawUrl);
             AssertSigned(requests[2].RawUrl, "test-secret");
+        }
+
+        [Fact]
+        public async Task ModeChangesSendLowerCaseBooleans()
+        {
+            BinanceCore.SecretKeyBF = "test-secret";
+            using var server = new LoopbackServer((200, "{}"), (200, "{}"));
+            using var client = new RestClient(server.Url + "fapi/");
+
+            await BinanceCore.ChangePositionModeBFforClientAsync(true, client);
+            await BinanceCore.ChangeMultiAssetsModeBFforClientAsync(false, client);
+
+            var requests = server.Requests.ToArray();
+            Assert.StartsWith("/fapi/v1/positionSide/dual?dualSidePosition=true&timestamp=", requests[0].RawUrl);
+            AssertSigned(requests[0].RawUrl, "test-secret");
+            Assert.StartsWith("/fapi/v1/multiAssetsMargin?multiAssetsMargin=false&timestamp=", requests[1].RawUrl);
+            AssertSigned(requests[1].RawUrl, "test-secret");
+        }
+
+        [Fact]
+        public void ProfileAndOrderUpdateRepliesBindTheirKeys()
+        {
+            var profile = JsonConvert.DeserializeObject<MSGraphProp>("{\"businessPhones\":[\"+1 425 555 0109\"],\"jobTitle\":\"Trader\",\"userPrincipalName\":\"user@example.com\"}");
+            Assert.Equal(("+1 425 555 0109", "Trader", "user@example.com"), (profile.BusinessPhones.Single(), profile.JobTitle, profile.Upn));
+
+            var update = JsonConvert.DeserializeObject<OrderUpdateBF>("{\"e\":\"ORDER_TRADE_UPDATE\",\"E\":1568879465651,\"o\":{\"s\":\"BTCUSDT\",\"i\":8886774,\"t\":5000000001}}");
+            Assert.Equal(5000000001L, update.Order.TradeId);
         }
 
         [Fact]
