@@ -70,7 +70,6 @@ namespace Localization
         public static string GetString88() => nameof(GetString88);
         public static string GetString89() => nameof(GetString89);
         public static string GetString90() => nameof(GetString90);
-        public static string GetString91() => nameof(GetString91);
         public static string GetString92() => nameof(GetString92);
         public static string GetString93() => nameof(GetString93);
         public static string GetString94() => nameof(GetString94);

@@ -504,7 +504,7 @@ namespace TradeTable.Services
                     }
                     else
                     {
-                        return StringTable.GetString91();
+                        continue;
                     }
                 }
                 // Reached when the list is empty, or when every matching plan passed through its

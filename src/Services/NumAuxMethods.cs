@@ -22,10 +22,10 @@ namespace TradeTable.Services
         public static string TrimZeroFromEndToString(decimal DecimalNumber)
         {
             // Trim only when there is a decimal point, so whole numbers like 100 are not cut to 1.
-            // For example, 2.500 becomes "2.5".
+            // For example, 2.500 becomes "2.5" and 2.000 becomes "2".
             if (DecimalNumber.ToString(CultureInfo.InvariantCulture).Contains("."))
             {
-                return DecimalNumber.ToString(CultureInfo.InvariantCulture).TrimEnd('0');
+                return DecimalNumber.ToString(CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
             }
             else
             {

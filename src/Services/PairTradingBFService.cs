@@ -1109,6 +1109,9 @@ namespace TradeTable.Services
             item2.Busy = false;
 
             //Adecuar precios 
+            // A shift left from an earlier trade was already taken back at its close, so it is
+            // dropped here; without both average prices the line opens unshifted.
+            item2.DeltaEntryPrice = decimal.Zero;
             if (ResponseList[R1].AvgPrice != decimal.Zero & ResponseList[R2].AvgPrice != decimal.Zero)
             {
                 item2.OpenAvgPrice1 = ResponseList[R1].AvgPrice;

@@ -84,8 +84,9 @@ namespace TradeTable.Tests
             Assert.Equal(StringTable.GetString73(), Check(94m));
             Assert.False(longPlan.Start);
 
-            Assert.Equal(StringTable.GetString91(), Check(98.9m));
+            Assert.Equal(StringTable.GetString92(), Check(98.9m));
 
+            plans.Insert(0, Plan(symbol1: "adausdt", start: true));
             longPlan.Start = true;
             longPlan.AbsPrice0 = 101;
             Assert.Equal(StringTable.GetString90() + 101, Check(98.9m));
@@ -141,6 +142,7 @@ namespace TradeTable.Tests
             Assert.Equal(100m, NumAuxMethods.TrimZeroFromEnd(100m));
             Assert.Equal("2.5", NumAuxMethods.TrimZeroFromEndToString(2.500m));
             Assert.Equal("100", NumAuxMethods.TrimZeroFromEndToString(100m));
+            Assert.Equal("2", NumAuxMethods.TrimZeroFromEndToString(2.000m));
         }
     }
 }

@@ -126,6 +126,20 @@ namespace TradeTable.Tests
         }
 
         [Fact]
+        public async Task ReopeningWithoutAveragePricesDropsTheEarlierFillShift()
+        {
+            var line = Line(Long, 10, 20, 5);
+            line.DeltaEntryPrice = 0.2m;
+            using var server = Exchange("[{\"symbol\":\"BTCUSDT\",\"orderId\":11,\"avgPrice\":\"0\",\"status\":\"NEW\"},{\"symbol\":\"ETHUSDT\",\"orderId\":22,\"avgPrice\":\"0\",\"status\":\"NEW\"}]");
+
+            await Tick(Group(Long, false, line), 9.8m, 9.6m);
+
+            Assert.True(line.InPosition);
+            Assert.Equal(0m, line.DeltaEntryPrice);
+            Assert.Equal(10m, line.EntryPrice);
+        }
+
+        [Fact]
         public async Task LongLineClosesOnTakeProfit()
         {
             var line = Line(Long, 10, 20, 5, inPosition: true);
