@@ -128,7 +128,7 @@ namespace TradeTable.Binance
             request.AddQueryParameter("batchOrders", Uri.EscapeDataString(batchOrders), encode: false);
             request.AddQueryParameter("timestamp", timestampString, encode: true);
             // The signed string must match the bytes the server receives, so batchOrders is
-            // URL-encoded once here and the same text is both sent, unencoded again, and signed.
+            // URL-encoded once here, sent without a second encoding and signed as that same text.
             request.AddQueryParameter("signature", SignatureBinanceFutures("batchOrders=" + Uri.EscapeDataString(batchOrders) + "&timestamp=" + timestampString), encode: true);
             return await RestClientfapiV1.ExecutePostAsync(request);
         }
