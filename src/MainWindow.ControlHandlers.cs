@@ -1,12 +1,7 @@
-#pragma warning disable 1591
-
 namespace TradeTable {
     
     
-    /// <summary>
-    /// MainWindow
-    /// </summary>
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class MainWindow {
         
         private string BuildStreamNames(System.ComponentModel.BindingList<TradeTable.Models.FuturesSettings> futuresSettings, System.ComponentModel.BindingList<TradeTable.Models.CryptoCoinSpread> spreads) {
             System.Collections.Generic.List<string> symbols = new System.Collections.Generic.List<string>();
@@ -480,5 +475,3 @@ namespace TradeTable {
         }
     }
 }
-
-#pragma warning restore 1591
