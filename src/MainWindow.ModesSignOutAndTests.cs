@@ -395,7 +395,7 @@ namespace TradeTable
             }
         }
 
-        private async void PTDT()
+        private async void RunTestData()
         {
             // Each test entry is checked against the active groups with zero for the four trailing
             // decimal arguments.

@@ -26,14 +26,14 @@ namespace TradeTable
                         JsonConvert.DeserializeObject<GetMultiAssetsModeBFV1>(result.Content);
 
                     if (resultMultiAsset.MultiAssetsMargin)
-                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = true; ShowFirstOrderStatus(); });
+                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = true; ShowMultiAssetsModeOn(); });
                     else
-                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; RefreshStatusText(); });
+                        Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; ShowMultiAssetsModeOff(); });
                 }
                 else
                 {
                     // A failed request leaves the checkbox unchanged. Only an exception clears it.
-                    Dispatcher.Invoke(() => { ShowThirdOrderStatus(); });
+                    Dispatcher.Invoke(() => { ShowMultiAssetsModeError(); });
                     ResultCheckAccountSettings.ResultMessage = result.ErrorMessage + StringTable.GetString17()
                                                                                    + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();
                 }
@@ -42,7 +42,7 @@ namespace TradeTable
             {
                 // On an exception the box is unchecked, which shows single-asset mode even though
                 // the real mode is unknown.
-                Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; ShowThirdOrderStatus(); });
+                Dispatcher.Invoke(() => { ckbAssetModeSwitchBF.IsChecked = false; ShowMultiAssetsModeError(); });
 
                 ResultCheckAccountSettings.ResultMessage = e.Message + StringTable.GetString17()
                                                                      + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();

@@ -24,15 +24,15 @@ namespace TradeTable
                     var resultPosition =
                         JsonConvert.DeserializeObject<GetPositionModeBFV1>(result.Content);
                     if (resultPosition.DualSidePosition)
-                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = true; ShowMainStatusStart(); });
+                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = true; ShowPositionModeDual(); });
                     else
-                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowMainStatusStop(); });
+                        Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowPositionModeOneWay(); });
                 }
                 else
                 {
                     // A failed request leaves the checkbox as it was. Only an exception forces it
                     // off.
-                    Dispatcher.Invoke(() => { ShowMainStatusError(); });
+                    Dispatcher.Invoke(() => { ShowPositionModeError(); });
                     ResultCheckAccountSettings.ResultMessage = result.ErrorMessage + StringTable.GetString17()
                                                                                    + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();
                 }
@@ -41,7 +41,7 @@ namespace TradeTable
             {
                 // On an exception the box is unchecked, so it shows one-way mode even though the
                 // real mode is unknown.
-                Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowMainStatusError(); });
+                Dispatcher.Invoke(() => { ckbPostionModeSwitchBF.IsChecked = false; ShowPositionModeError(); });
 
                 ResultCheckAccountSettings.ResultMessage = e.Message + StringTable.GetString17()
                                                                      + ResultCheckAccountSettings.ResultMessage + StringTable.GetString17();

@@ -279,7 +279,7 @@ namespace TradeTable
             catch (Exception)
             {
                 // Any other failure in the silent attempt ends the connection attempt without
-                // starting streams.
+                // loading the user's data.
                 return;
             }
 
@@ -312,7 +312,7 @@ namespace TradeTable
             bool tokenSucceeded = true;
             try
             {
-                // A failure here is shown to the user, and streams are not started.
+                // A failure here is shown to the user, and the user's data is not loaded.
                 accessToken = await GetHttpContentWithToken(endpointUrl, authResult.AccessToken);
             }
             catch (Exception ex)
@@ -323,7 +323,7 @@ namespace TradeTable
 
             if (tokenSucceeded)
             {
-                await StartStreamsAsync(needsInteractive);
+                await LoadUserSessionAsync(needsInteractive);
             }
         }
 

@@ -34,30 +34,31 @@ namespace TradeTable
             BalanceTimeText.Text = StringTable.GetString52() + DateTime.Now.ToString();
         }
 
-        private void ShowFirstOrderStatus()
+        private void ShowMultiAssetsModeOn()
         {
             OrderStatusText.Text = StringTable.GetString53();
         }
-        private void RefreshStatusText()
+        private void ShowMultiAssetsModeOff()
         {
             OrderStatusText.Text = StringTable.GetString54();
         }
-        private void ShowThirdOrderStatus()
+        private void ShowMultiAssetsModeError()
         {
             OrderStatusText.Text = StringTable.GetString55();
         }
-        private void ShowMainStatusStart()
+        private void ShowPositionModeDual()
         {
             MainStatusText.Text = StringTable.GetString56();
         }
-        private void ShowMainStatusStop()
+        private void ShowPositionModeOneWay()
         {
             MainStatusText.Text = StringTable.GetString57();
         }
         /// <summary>
-        /// This shows the same string as ShowThirdOrderStatus, but on the main status line.
+        /// This shows the same string as ShowMultiAssetsModeError, but on the position mode status
+        /// line.
         /// </summary>
-        private void ShowMainStatusError()
+        private void ShowPositionModeError()
         {
             MainStatusText.Text = StringTable.GetString55();
         }

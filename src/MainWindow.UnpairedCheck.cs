@@ -35,7 +35,7 @@ namespace TradeTable
         /// outcome removes the entry, so every block after the first checks NewIndex against Count
         /// before reading the list.
         /// </summary>
-        private async void UnpairedGh(ListChangedEventArgs changeArgs)
+        private async void CheckUnpairedMistakeOrders(ListChangedEventArgs changeArgs)
         {
             int NewIndex = changeArgs.NewIndex;
 

@@ -127,8 +127,8 @@ namespace TradeTable
                     }
                 }
 
-                // Stream names are built only when at least one group was restored.
-                BuildStreamNames(ActiveGroupSettingsBFList, ManageGroupBFList);
+                // Manage rows are added only when at least one group was restored.
+                AddManageGroupRows(ActiveGroupSettingsBFList, ManageGroupBFList);
             }
 
             // Failure state is reset to not detected on every load.
@@ -185,7 +185,7 @@ namespace TradeTable
             }
         }
 
-        private async Task StartStreamsAsync(bool forceLogin)
+        private async Task LoadUserSessionAsync(bool forceLogin)
         {
             MSGraphProp graphProp = new MSGraphProp();
 

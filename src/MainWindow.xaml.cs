@@ -149,7 +149,7 @@ namespace TradeTable
             ckbPostionModeSwitchBF.Click += (sender, e) => ChangePositionModeBF();
             ckbAssetModeSwitchBF.Click += (sender, e) => ChangeMultiAssetsModeBF();
             ButtonTestRun.Click += (sender, e) => PostMarketBatchTestExAsync();
-            ButtonTestReset.Click += (sender, e) => PTDT();
+            ButtonTestReset.Click += (sender, e) => RunTestData();
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace TradeTable
                         // The row is read from the list when the queued call runs, not when it is
                         // queued. If the list changed in between, e.NewIndex may point at another
                         // row or be out of range.
-                        Dispatcher.InvokeAsync(() => UnpairedGh(e));
+                        Dispatcher.InvokeAsync(() => CheckUnpairedMistakeOrders(e));
                     }
                     if (e.PropertyDescriptor.Name.Contains(fCSTrad.fFix) && UnpairedMistakeList[e.NewIndex].FixLine == true)
                     {
@@ -348,7 +348,7 @@ namespace TradeTable
         /// copied from the group. It never clears the target first, so calling it twice gives
         /// duplicate rows per group.
         /// </summary>
-        private void BuildStreamNames(BindingList<GroupSettingsBF> GroupSettingsBFList, BindingList<ManageGroupBF> ManageGroupBFList)
+        private void AddManageGroupRows(BindingList<GroupSettingsBF> GroupSettingsBFList, BindingList<ManageGroupBF> ManageGroupBFList)
         {
             if (GroupSettingsBFList.Count > 0)
             {
