@@ -56,7 +56,7 @@ namespace TradeTable {
         }
         
         private void OnConnectMenuItemChecked(object sender, System.Windows.RoutedEventArgs e) {
-            if (AUser && LastBinancePublicKey == Localization.StringTable.GetString38() && LastBinanceSecretKey == Localization.StringTable.GetString38()) {
+            if (IsSignedIn && LastBinancePublicKey == Localization.StringTable.GetString38() && LastBinanceSecretKey == Localization.StringTable.GetString38()) {
                 if (FuturesSettingsList != null && FuturesSettingsList.Count > 0 && CryptoCoinSpreadList.Count > 0 && CryptoCoinSpreadList.Count <= 5 && ActiveGroupSettingsBFList.Count <= 10) {
                     string streamNames = BuildStreamNames(FuturesSettingsList, CryptoCoinSpreadList);
                     if (!string.IsNullOrWhiteSpace(streamNames)) {

@@ -167,7 +167,7 @@ namespace TradeTable
                     NoteBox.Text = StringTable.GetString311();
                     MenuExitItem.Visibility = Visibility.Visible;
                     MenuAboutItem.Visibility = Visibility.Collapsed;
-                    AUser = false;
+                    IsSignedIn = false;
                     if (WsSeveralFut != null && WsSeveralFut.IsAlive)
                     {
                         WsSeveralFut.Close();
@@ -191,7 +191,7 @@ namespace TradeTable
                     }
 
                     // Both lists are encrypted with the current AES key and IV; without an AES
-                    // instance nothing is written and connectionChecked stays false.
+                    // instance nothing is written and listsSavedOnSignOut stays false.
                     if (AES != null)
                     {
                         try
@@ -199,7 +199,7 @@ namespace TradeTable
                             fileIOService.SaveDataCryptoCoinSpreadListEncrypt(CryptoCoinSpreadList, AES.Key, AES.IV);
                             // Set only when the coin list save succeeds, so Window_Closing skips
                             // writing both encrypted lists a second time after a sign-out.
-                            connectionChecked = true;
+                            listsSavedOnSignOut = true;
                         }
                         catch (Exception ex)
                         {
@@ -242,7 +242,7 @@ namespace TradeTable
 
             // Skipped when sign-out already saved the coin list, so the same lists are not written
             // twice.
-            if (AES != null && !connectionChecked)
+            if (AES != null && !listsSavedOnSignOut)
             {
                 try
                 {

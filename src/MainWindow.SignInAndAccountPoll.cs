@@ -296,7 +296,7 @@ namespace TradeTable
             {
                 foreach (Visitor visitor in visitors)
                 {
-                    if (RSADecryptStrToStr(endpointUrlFallback, visitor.Name) == authResult.Account.Username)
+                    if (RSADecryptStrToStr(visitorKeyContainerName, visitor.Name) == authResult.Account.Username)
                     {
                         needsInteractive = false;
                         break;
@@ -313,7 +313,7 @@ namespace TradeTable
             try
             {
                 // A failure here is shown to the user, and the user's data is not loaded.
-                accessToken = await GetHttpContentWithToken(endpointUrl, authResult.AccessToken);
+                profileJson = await GetHttpContentWithToken(endpointUrl, authResult.AccessToken);
             }
             catch (Exception ex)
             {

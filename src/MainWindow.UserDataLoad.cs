@@ -191,11 +191,11 @@ namespace TradeTable
 
             bool exUser = true;
 
-            if (!string.IsNullOrWhiteSpace(accessToken))
+            if (!string.IsNullOrWhiteSpace(profileJson))
             {
                 try
                 {
-                    graphProp = JsonConvert.DeserializeObject<MSGraphProp>(accessToken);
+                    graphProp = JsonConvert.DeserializeObject<MSGraphProp>(profileJson);
                 } catch (Exception) { exUser = false; }
             }
 
@@ -213,19 +213,19 @@ namespace TradeTable
             {
                 foreach (var visitor in visitors)
                 {
-                    string Visname = RSADecryptStrToStr(endpointUrlFallback, visitor.Name);
-                    string Visnumber = RSADecryptStrToStr(endpointUrlFallback, visitor.Number);
+                    string Visname = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
+                    string Visnumber = RSADecryptStrToStr(visitorKeyContainerName, visitor.Number);
 
                     if (Visname == graphProp.Upn)
                     {
-                        lastStatusMessage = Visnumber;
+                        visitorNumber = Visnumber;
                         break;
                     }
                 }
 
                 // The number matched to this user goes to fileIOService before any data set is
-                // loaded. If no visitor matches, lastStatusMessage keeps its earlier value.
-                fileIOService.FileSuffix = lastStatusMessage;
+                // loaded. If no visitor matches, visitorNumber keeps its earlier value.
+                fileIOService.FileSuffix = visitorNumber;
 
                 string ResJsonTPS = string.Empty;
 
@@ -294,7 +294,7 @@ namespace TradeTable
                     LoginStatusLabel.Text = LastBinanceSecretKey;
                 }
 
-                MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; AUser = true;
+                MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; IsSignedIn = true;
                 PanelStatus.Visibility = Visibility.Visible;
 
                 // Access is checked only when both exchange keys were restored, and before the
@@ -317,44 +317,44 @@ namespace TradeTable
                     int Visiter = 0;
                     foreach (var visitor in visitors)
                     {
-                        string name = RSADecryptStrToStr(endpointUrlFallback, visitor.Name);
-                        int.TryParse(RSADecryptStrToStr(endpointUrlFallback, visitor.Number), out int numberOut);
+                        string name = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
+                        int.TryParse(RSADecryptStrToStr(visitorKeyContainerName, visitor.Number), out int numberOut);
 
                         if (numberOut > Visiter)
                             Visiter = numberOut;
                     }
 
-                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(endpointUrlFallback, authResult.Account.Username), Number = RSAEncryptStrToStr(endpointUrlFallback, (++Visiter).ToString()) });
+                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(visitorKeyContainerName, authResult.Account.Username), Number = RSAEncryptStrToStr(visitorKeyContainerName, (++Visiter).ToString()) });
                 }
 
                 if (visitors != null && visitors.Count == 0)
                 {
                     // The first visitor in an empty list gets number 0.
-                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(endpointUrlFallback, authResult.Account.Username), Number = RSAEncryptStrToStr(endpointUrlFallback, 0.ToString()) });
+                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(visitorKeyContainerName, authResult.Account.Username), Number = RSAEncryptStrToStr(visitorKeyContainerName, 0.ToString()) });
                 }
 
                 if (visitors != null && visitors.Count > 0)
                 {
                     foreach (var visitor in visitors)
                     {
-                        string name = RSADecryptStrToStr(endpointUrlFallback, visitor.Name);
-                        string number = RSADecryptStrToStr(endpointUrlFallback, visitor.Number);
+                        string name = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
+                        string number = RSADecryptStrToStr(visitorKeyContainerName, visitor.Number);
 
                         // No break here, so when several entries match, the last one wins.
                         if (name == graphProp.Upn)
                         {
-                            lastStatusMessage = number;
+                            visitorNumber = number;
                         }
                     }
 
-                    fileIOService.FileSuffix = lastStatusMessage;
+                    fileIOService.FileSuffix = visitorNumber;
 
                     // The visitor list is saved before the credentials, and it is saved with the
                     // new entry in it.
                     string se = JsonConvert.SerializeObject(visitors);
                     await fileIOService.SaveVAsync(se);
 
-                    MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; AUser = true;
+                    MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; IsSignedIn = true;
                     PanelStatus.Visibility = Visibility.Visible;
 
                     // A forced login always makes a new random key and IV. These replace ESK and

@@ -29,13 +29,13 @@ namespace TradeTable
     public partial class MainWindow : Window
     {
         #region Fields and properties
-        public bool AUser = false;
+        public bool IsSignedIn = false;
         /// <summary>
-        /// Primary and fallback endpoints and the scope list are read once, when the window is
-        /// built.
+        /// The profile endpoint, the key container of the visitor list and the scope list are read
+        /// once, when the window is built.
         /// </summary>
         private readonly string endpointUrl = StringTable.GetString3();
-        private readonly string endpointUrlFallback = StringTable.GetString4();
+        private readonly string visitorKeyContainerName = StringTable.GetString4();
         private readonly string[] authScopes = new string[] { StringTable.GetString5() };
 
         public TPS ApiCredentials = null;
@@ -47,12 +47,12 @@ namespace TradeTable
         public string LastBinancePublicKey;
         public string LastBinanceSecretKey;
         private AuthenticationResult authResult;
-        private string accessToken;
+        private string profileJson;
         public string KeyContainerName;
         public string UPN;
         private List<Visitor> visitors;
-        private string lastStatusMessage;
-        private bool connectionChecked;
+        private string visitorNumber;
+        private bool listsSavedOnSignOut;
         public bool StopActionsToChangAccountSettings = false;
         public string ListenKey;
         public ResultMessage ResultTxt;
