@@ -83,8 +83,7 @@ namespace TradeTable
                         {
                             // The parsed result is not read; only success of the HTTP call decides
                             // the status text.
-                            ChangeMultiAssetsModeBF result =
-                                JsonConvert.DeserializeObject<ChangeMultiAssetsModeBF>(ChangeMultiAssetsModeBFResponse.Content);
+                            JsonConvert.DeserializeObject<ChangeMultiAssetsModeBF>(ChangeMultiAssetsModeBFResponse.Content);
                             
                             this.OrderStatusText.Text = StringTable.GetString54();
                         }
@@ -325,12 +324,12 @@ namespace TradeTable
         {
             // Both test orders use a fixed 0.3 quote amount; the trailing-zero trim yields the
             // string sent in the batch.
-            decimal AskPriceEx = 0.3M;
-            decimal BidPriceEx = 0.3M;
-            long TimeToMarketOrdSymbol = BinanceCore.CurrentTimeInMilliseconds();
+            decimal firstQty = 0.3M;
+            decimal secondQty = 0.3M;
+            long firstOrderId = BinanceCore.CurrentTimeInMilliseconds();
             // The second order's client id is the first plus one, keeping the two ids distinct
             // within the same batch.
-            long TimeToMarketOrdCNK = TimeToMarketOrdSymbol + 1;
+            long secondOrderId = firstOrderId + 1;
 
             var JSONMarketOrderObjectList = new List<JSONMarketOrderObject>
             {
@@ -341,8 +340,8 @@ namespace TradeTable
                     type: StringTable.GetString252(),
                     symbol: StringTable.GetString253(),
                     side: StringTable.GetString257(),
-                    quantity: NumAuxMethods.TrimZeroFromEndToString(AskPriceEx),
-                    newClientOrderId: TimeToMarketOrdSymbol.ToString(),
+                    quantity: NumAuxMethods.TrimZeroFromEndToString(firstQty),
+                    newClientOrderId: firstOrderId.ToString(),
                     newOrderRespType: StringTable.GetString255()
                 ),
 
@@ -355,8 +354,8 @@ namespace TradeTable
                     type: StringTable.GetString252(),
                     symbol: StringTable.GetString256(),
                     side: StringTable.GetString254(),
-                    quantity: NumAuxMethods.TrimZeroFromEndToString(BidPriceEx),
-                    newClientOrderId: TimeToMarketOrdCNK.ToString(),
+                    quantity: NumAuxMethods.TrimZeroFromEndToString(secondQty),
+                    newClientOrderId: secondOrderId.ToString(),
                     newOrderRespType: StringTable.GetString255()
                 ),
 
@@ -410,11 +409,10 @@ namespace TradeTable
                         StringTable.GetString312(), StringTable.GetString313(), el.AskPrice, el.BidPrice,
                         decimal.Zero, decimal.Zero, decimal.Zero, decimal.Zero);
                     
-                string TmpRes = NoteBox.Text;
                 // The new line is placed before the existing text, so the newest result appears at
                 // the top.
                 NoteBox.Text = el.Num.ToString() + StringTable.GetString48() + el.BidPrice.ToString() 
-                                           + StringTable.GetString48() + ResultCheckInPair.ToString() + StringTable.GetString17() + TmpRes;
+                                           + StringTable.GetString48() + ResultCheckInPair.ToString() + StringTable.GetString17() + NoteBox.Text;
 
                 // Waits 100 ms between entries, holding the calling thread for that time.
                 Task.Delay(100).Wait();

@@ -189,20 +189,20 @@ namespace TradeTable
         {
             MSGraphProp graphProp = new MSGraphProp();
 
-            bool exUser = true;
+            bool profileParsed = true;
 
             if (!string.IsNullOrWhiteSpace(profileJson))
             {
                 try
                 {
                     graphProp = JsonConvert.DeserializeObject<MSGraphProp>(profileJson);
-                } catch (Exception) { exUser = false; }
+                } catch (Exception) { profileParsed = false; }
             }
 
             // Returns without loading anything when the token JSON did not parse, or when Upn or
             // JobTitle is blank or holds the text "null" or "undefined". JobTitle is used below as
             // the RSA key container name, so it must be present.
-            if (!exUser | graphProp == null || string.IsNullOrWhiteSpace(graphProp.Upn) || graphProp.Upn.Contains("null") || graphProp.Upn.Contains("undefined") |
+            if (!profileParsed | graphProp == null || string.IsNullOrWhiteSpace(graphProp.Upn) || graphProp.Upn.Contains("null") || graphProp.Upn.Contains("undefined") |
                 string.IsNullOrWhiteSpace(graphProp.JobTitle) || graphProp.JobTitle.Contains("null") || graphProp.JobTitle.Contains("undefined")) { return; }
 
             UPN = graphProp.Upn; KeyContainerName = graphProp.JobTitle;
@@ -213,12 +213,12 @@ namespace TradeTable
             {
                 foreach (var visitor in visitors)
                 {
-                    string Visname = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
-                    string Visnumber = RSADecryptStrToStr(visitorKeyContainerName, visitor.Number);
+                    string name = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
+                    string number = RSADecryptStrToStr(visitorKeyContainerName, visitor.Number);
 
-                    if (Visname == graphProp.Upn)
+                    if (name == graphProp.Upn)
                     {
-                        visitorNumber = Visnumber;
+                        visitorNumber = number;
                         break;
                     }
                 }
@@ -227,19 +227,19 @@ namespace TradeTable
                 // loaded. If no visitor matches, visitorNumber keeps its earlier value.
                 fileIOService.FileSuffix = visitorNumber;
 
-                string ResJsonTPS = string.Empty;
+                string credentialsJson = string.Empty;
 
                 try
                 {
-                    ResJsonTPS = await fileIOService.LoadDataSetBFASync();
+                    credentialsJson = await fileIOService.LoadDataSetBFASync();
                 }
                 catch (Exception) { }
 
-                if (!string.IsNullOrWhiteSpace(ResJsonTPS))
+                if (!string.IsNullOrWhiteSpace(credentialsJson))
                 {
                     try
                     {
-                        ApiCredentials = JsonConvert.DeserializeObject<TPS>(ResJsonTPS);
+                        ApiCredentials = JsonConvert.DeserializeObject<TPS>(credentialsJson);
                     } catch (Exception) { }
                 }
 
@@ -306,7 +306,7 @@ namespace TradeTable
 
                 await LoadDataAsync();
                 // Drops the reference to the decrypted credential JSON once loading is done.
-                ResJsonTPS = null;
+                credentialsJson = null;
             }
             else if (graphProp.Upn == authResult.Account.Username & forceLogin)
             {
@@ -314,17 +314,17 @@ namespace TradeTable
                 {
                     // The new visitor number is the highest stored number plus one. For stored
                     // numbers 0 and 3 the new entry gets 4. Numbers that fail to parse count as 0.
-                    int Visiter = 0;
+                    int highestNumber = 0;
                     foreach (var visitor in visitors)
                     {
                         string name = RSADecryptStrToStr(visitorKeyContainerName, visitor.Name);
                         int.TryParse(RSADecryptStrToStr(visitorKeyContainerName, visitor.Number), out int numberOut);
 
-                        if (numberOut > Visiter)
-                            Visiter = numberOut;
+                        if (numberOut > highestNumber)
+                            highestNumber = numberOut;
                     }
 
-                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(visitorKeyContainerName, authResult.Account.Username), Number = RSAEncryptStrToStr(visitorKeyContainerName, (++Visiter).ToString()) });
+                    visitors.Add(new Visitor { Name = RSAEncryptStrToStr(visitorKeyContainerName, authResult.Account.Username), Number = RSAEncryptStrToStr(visitorKeyContainerName, (++highestNumber).ToString()) });
                 }
 
                 if (visitors != null && visitors.Count == 0)
@@ -351,8 +351,8 @@ namespace TradeTable
 
                     // The visitor list is saved before the credentials, and it is saved with the
                     // new entry in it.
-                    string se = JsonConvert.SerializeObject(visitors);
-                    await fileIOService.SaveVAsync(se);
+                    string visitorsJson = JsonConvert.SerializeObject(visitors);
+                    await fileIOService.SaveVAsync(visitorsJson);
 
                     MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; IsSignedIn = true;
                     PanelStatus.Visibility = Visibility.Visible;
@@ -363,11 +363,11 @@ namespace TradeTable
                     ApiCredentials.ESK = RSAEncryptBytesToStr(KeyContainerName, AES.Key);
                     ApiCredentials.ESV = RSAEncryptBytesToStr(KeyContainerName, AES.IV);
 
-                    string cd = JsonConvert.SerializeObject(ApiCredentials);
+                    string credentialsJson = JsonConvert.SerializeObject(ApiCredentials);
 
                     try
                     {
-                        await fileIOService.SaveDataSetBFAsync(cd);
+                        await fileIOService.SaveDataSetBFAsync(credentialsJson);
                     }
                     catch (Exception ex)
                     {

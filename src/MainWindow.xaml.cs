@@ -176,8 +176,7 @@ namespace TradeTable
             using var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
             req.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
             using var response = await httpClient.SendAsync(req);
-            var content = await response.Content.ReadAsStringAsync();
-            return content;
+            return await response.Content.ReadAsStringAsync();
         }
 
         #endregion
@@ -190,15 +189,12 @@ namespace TradeTable
             // still unpaired.
             if (this.Fails != null && this.Fails.Detected == true && this.ActiveGroupSettingsBFList.Count() > 0)
             {
-                foreach (var ActiveGroupSettingsIt in ActiveGroupSettingsBFList)
+                foreach (var ActualGroupSettings in ActiveGroupSettingsBFList)
                 {
-                    GroupSettingsBF ActualGroupSettings = ActiveGroupSettingsIt;
-
                     if (ActualGroupSettings.LineSettingsBFList.Count() > 0)
                     {
-                        foreach (var LineSettingsItBF in ActualGroupSettings.LineSettingsBFList)
+                        foreach (var ActualLineSettings in ActualGroupSettings.LineSettingsBFList)
                         {
-                            LineSettingsBF ActualLineSettings = LineSettingsItBF;
                             // Both open statuses must be non-blank, since Contains on a null
                             // status would throw. Lines with one blank status are skipped
                             // entirely.
