@@ -12,18 +12,18 @@ namespace TradeTable {
                     bool firstSymbolKnown = false;
                     bool secondSymbolKnown = false;
                     foreach (TradeTable.Models.FuturesSettings setting in futuresSettings) {
-                        string settingSymbol = setting.Symbol.ToString().ToUpper();
-                        if (!string.IsNullOrEmpty(spread.Symbol1) && spread.Enable && spread.Symbol1.ToString().ToUpper() == settingSymbol) {
+                        string settingSymbol = setting.Symbol.ToUpper();
+                        if (!string.IsNullOrEmpty(spread.Symbol1) && spread.Enable && spread.Symbol1.ToUpper() == settingSymbol) {
                             firstSymbolKnown = true;
                         }
-                        if (!string.IsNullOrEmpty(spread.Symbol2) && spread.Enable && spread.Symbol2.ToString().ToUpper() == settingSymbol) {
+                        if (!string.IsNullOrEmpty(spread.Symbol2) && spread.Enable && spread.Symbol2.ToUpper() == settingSymbol) {
                             secondSymbolKnown = true;
                         }
                     }
                     if (firstSymbolKnown && secondSymbolKnown) {
                         if (spread.Symbol1 != null && spread.Symbol2 != null) {
-                            symbols.Add(spread.Symbol1.ToString().ToLower());
-                            symbols.Add(spread.Symbol2.ToString().ToLower());
+                            symbols.Add(spread.Symbol1.ToLower());
+                            symbols.Add(spread.Symbol2.ToLower());
                             spread.GoodRow = true;
                         }
                     } else if (spread.Symbol1 != null && spread.Symbol2 != null) {
@@ -252,7 +252,7 @@ namespace TradeTable {
             }
             if (FuturesSettingsList != null && FuturesSettingsList.Count > 0) {
                 foreach (TradeTable.Models.FuturesSettings setting in FuturesSettingsList) {
-                    string settingSymbol = setting.Symbol.ToString().ToLower();
+                    string settingSymbol = setting.Symbol.ToLower();
                     if (!string.IsNullOrWhiteSpace(firstSymbol) && firstSymbol == settingSymbol) {
                         firstSymbolValid = true;
                     }

@@ -19,7 +19,7 @@ namespace TradeTable
             ResultGen.ResultMessage = string.Empty;
             decimal price1 = 0;
             decimal price2 = 0;
-            decimal sum = 0;
+            decimal fee = 0;
             bool blAllGood = false;
 
             bool blGroupIdGood = false;
@@ -33,7 +33,7 @@ namespace TradeTable
             bool blStartPriceGood = false;
             bool blEndPriceGood = false;
             bool blStopLossGood = false;
-            bool blLineСountGood = false;
+            bool blLineCountGood = false;
             bool blLeverageGood = false;
             bool blStepPriceGood = false;
             bool blNoLossPriceGood = false;
@@ -51,7 +51,7 @@ namespace TradeTable
             decimal decStartPrice = 0;
             decimal decEndPrice = 0;
             decimal decStopLoss = 0;
-            int intLineСount = 0;
+            int intLineCount = 0;
             int intLeverage = 0;
             decimal decStepPrice = 0;
             decimal decNoLossPrice = 0;
@@ -65,7 +65,7 @@ namespace TradeTable
             {
                 // Holds a table string as a flag. A match in the active list skips the test list
                 // scan, so the duplicate error is added once.
-                string blGoodGroupId = string.Empty;
+                string strGroupIdTaken = string.Empty;
 
                 if (ActiveGroupSettingsBFList != null && ActiveGroupSettingsBFList.Count > 0)
                 {
@@ -73,7 +73,7 @@ namespace TradeTable
                     {
                         if (groupSettings.GroupId == intGroupIdOut)
                         {
-                            blGoodGroupId = StringTable.GetString270();
+                            strGroupIdTaken = StringTable.GetString270();
                             strError += StringTable.GetString271();
                             break;
                         }
@@ -82,20 +82,20 @@ namespace TradeTable
 
                 // Checked again so a duplicate found in the active list does not add a second
                 // error.
-                if (blGoodGroupId != StringTable.GetString270() && TestGroupSettingsBFList != null && TestGroupSettingsBFList.Count > 0)
+                if (strGroupIdTaken != StringTable.GetString270() && TestGroupSettingsBFList != null && TestGroupSettingsBFList.Count > 0)
                 {
                     foreach (GroupSettingsBF groupSettings in TestGroupSettingsBFList)
                     {
                         if (groupSettings.GroupId == intGroupIdOut)
                         {
                             strError += StringTable.GetString271();
-                            blGoodGroupId = StringTable.GetString270();
+                            strGroupIdTaken = StringTable.GetString270();
                             break;
                         }
                     }
                 }
 
-                if (blGoodGroupId != StringTable.GetString270())
+                if (strGroupIdTaken != StringTable.GetString270())
                 {
                     blGroupIdGood = true;
                     intGroupId = intGroupIdOut;
@@ -120,12 +120,12 @@ namespace TradeTable
                 {
                     // Symbols are compared in lower case against the futures list. The ticker
                     // match below uses upper case on both sides, so either case works.
-                    if (!string.IsNullOrWhiteSpace(strSymbol1) && strSymbol1 == item.Symbol.ToString().ToLower())
+                    if (!string.IsNullOrWhiteSpace(strSymbol1) && strSymbol1 == item.Symbol.ToLower())
                     {
                         blSymbol1Good = true;
                     }
 
-                    if (!string.IsNullOrWhiteSpace(strSymbol2) && strSymbol2 == item.Symbol.ToString().ToLower())
+                    if (!string.IsNullOrWhiteSpace(strSymbol2) && strSymbol2 == item.Symbol.ToLower())
                     {
                         blSymbol2Good = true;
                     }
@@ -237,10 +237,10 @@ namespace TradeTable
             // These integers accept no sign, so negative input fails to parse. A line count of zero
             // still passes; a leverage of zero is rejected, since each line's margin divides by it.
             if (int.TryParse(StepBox.Text, System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite,
-                System.Globalization.CultureInfo.InvariantCulture, out int intLineСountOut))
+                System.Globalization.CultureInfo.InvariantCulture, out int intLineCountOut))
             {
-                intLineСount = intLineСountOut;
-                blLineСountGood = true;
+                intLineCount = intLineCountOut;
+                blLineCountGood = true;
             }
             else
             {
@@ -304,14 +304,14 @@ namespace TradeTable
             }
 
             if (blGroupIdGood & blSymbol1Good & blSymbol2Good & blRatio1Good & blRatio2Good & blLotRatioGood & blDirectionGood &
-                blTakeProfitGood & blStartPriceGood & blEndPriceGood & blStopLossGood & blLineСountGood & blLeverageGood &
+                blTakeProfitGood & blStartPriceGood & blEndPriceGood & blStopLossGood & blLineCountGood & blLeverageGood &
                 blStepPriceGood & blNoLossPriceGood & blSlippageGood)
             {
                 blAllGood = true;
             }
 
             // The price fetch runs only when all fields passed and both stored keys equal the same
-            // table string. Otherwise price1, price2 and sum stay 0, so the notional check below
+            // table string. Otherwise price1, price2 and fee stay 0, so the notional check below
             // fails and no group is built.
             if (blAllGood && LastBinancePublicKey == StringTable.GetString38() && LastBinanceSecretKey == StringTable.GetString38())
             {
@@ -344,7 +344,7 @@ namespace TradeTable
                                 // Example: prices 100 and 50 give (100 + 50) * 0.0008 = 0.12.
                                 // Every fee, slippage, no-loss and step check below is skipped
                                 // while this is 0.
-                                sum = (price1 + price2) * 0.0008M;
+                                fee = (price1 + price2) * 0.0008M;
                             }
                             else
                             {
@@ -400,25 +400,25 @@ namespace TradeTable
                         StringTable.GetString293() + strSymbol2 + StringTable.GetString292() + notional2.ToString().Replace(',', '.') + StringTable.GetString293() + ResultGen.ResultMessage;
                 }
 
-                // Too small a slippage is raised, not rejected. With sum 0.12, anything under
+                // Too small a slippage is raised, not rejected. With fee 0.12, anything under
                 // 0.132 becomes 0.18. The raised value is what the spread checks and the saved
                 // group use.
-                if (sum > 0 && decSlippage < sum * 1.1M)
+                if (fee > 0 && decSlippage < fee * 1.1M)
                 {
                     ResultGen.ResultMessage = StringTable.GetString295() + ResultGen.ResultMessage;
-                    decSlippage = sum * 1.5M;
+                    decSlippage = fee * 1.5M;
                 }
 
                 // No-loss distance must be above 1.5 fees, so the first trailing stop at entry
-                // plus fee sits below its activation. With sum 0.12 it must exceed 0.18.
-                if (sum > 0 && decNoLossPrice <= sum * 1.5M)
+                // plus fee sits below its activation. With fee 0.12 it must exceed 0.18.
+                if (fee > 0 && decNoLossPrice <= fee * 1.5M)
                 {
                     ResultGen.ResultMessage = StringTable.GetString296() + ResultGen.ResultMessage;
                     blAllGood = false;
                 }
 
                 // A positive step up to one fee (0.12 in the example) is rejected.
-                if (sum > 0 && decStepPrice > 0 && decStepPrice <= sum)
+                if (fee > 0 && decStepPrice > 0 && decStepPrice <= fee)
                 {
                     ResultGen.ResultMessage = StringTable.GetString297() + ResultGen.ResultMessage;
                     blAllGood = false;
@@ -490,10 +490,10 @@ namespace TradeTable
                 NewGroup.StartPrice = NumAuxMethods.TrimZeroFromEnd(decStartPrice);
                 NewGroup.EndPrice = NumAuxMethods.TrimZeroFromEnd(decEndPrice);
                 NewGroup.StopLoss = NumAuxMethods.TrimZeroFromEnd(decStopLoss);
-                NewGroup.LineСount = intLineСount;
+                NewGroup.LineСount = intLineCount;
                 NewGroup.LotRatio = decLotRatio;
                 NewGroup.Leverage = intLeverage;
-                NewGroup.Fee = sum;
+                NewGroup.Fee = fee;
                 NewGroup.StepPrice = NumAuxMethods.TrimZeroFromEnd(decStepPrice);
                 NewGroup.NoLossPrice = NumAuxMethods.TrimZeroFromEnd(decNoLossPrice);
                 NewGroup.Slippage = decSlippage;
@@ -508,16 +508,16 @@ namespace TradeTable
                 // swaps the open and close sides of the two legs.
                 if (NewGroup.Direction == StringTable.GetString64())
                 {
-                    int itterSLineFinal = 1;
+                    int lastLineOffset = 1;
                     if (NewGroup.LineСount == 1)
                     {
-                        itterSLineFinal = 0;
+                        lastLineOffset = 0;
                     }
 
                     // Gap between entry lines so they run from start down to end. Example: start
                     // 10, end 6, 5 lines gives 4 / 4 = 1, so entries are 10, 9, 8, 7, 6. With one
                     // line the divisor is 1 instead of 0, and only the start entry is used.
-                    var linePriceDistance = Math.Abs((NewGroup.StartPrice - NewGroup.EndPrice) / (NewGroup.LineСount - itterSLineFinal));
+                    var linePriceDistance = Math.Abs((NewGroup.StartPrice - NewGroup.EndPrice) / (NewGroup.LineСount - lastLineOffset));
 
                     for (int i = 0; i < NewGroup.LineСount; i++)
                     {
@@ -618,15 +618,15 @@ namespace TradeTable
 
                 if (NewGroup.Direction == StringTable.GetString69())
                 {
-                    int itterSLineFinal = 1;
+                    int lastLineOffset = 1;
                     if (NewGroup.LineСount == 1)
                     {
-                        itterSLineFinal = 0;
+                        lastLineOffset = 0;
                     }
 
                     // Same spacing as the other direction, but entries climb from start toward
                     // end. Example: start 6, end 10, 5 lines gives entries 6, 7, 8, 9, 10.
-                    var linePriceDistance = Math.Abs((NewGroup.EndPrice - NewGroup.StartPrice) / (NewGroup.LineСount - itterSLineFinal));
+                    var linePriceDistance = Math.Abs((NewGroup.EndPrice - NewGroup.StartPrice) / (NewGroup.LineСount - lastLineOffset));
 
                     for (int i = 0; i < NewGroup.LineСount; i++)
                     {
