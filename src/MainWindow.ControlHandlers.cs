@@ -136,8 +136,8 @@ namespace TradeTable {
             }
         }
         
-        public WebSocketSharp.WebSocket ConnectToBinanceSeveralFuturesStream(string TiketsList) {
-            WsSeveralFut = new WebSocketSharp.WebSocket(Localization.StringTable.GetString43() + TiketsList);
+        public WebSocketSharp.WebSocket ConnectToBinanceSeveralFuturesStream(string streamNames) {
+            WsSeveralFut = new WebSocketSharp.WebSocket(Localization.StringTable.GetString43() + streamNames);
             WsSeveralFut.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
             WsSeveralFut.Connect();
             WsSeveralFut.OnMessage += OnSeveralFuturesMessage;
