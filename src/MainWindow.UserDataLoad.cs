@@ -151,7 +151,7 @@ namespace TradeTable
             DataGridTestData.ItemsSource = TestDataList;
         }
 
-        private async void BinanceEvents()
+        private async void BinancePostsListenKey()
         {
             // WaitingTime is set 50 ms after the current exchange-clock time in milliseconds.
             Waiting.WaitingTime = BinanceCore.CurrentTimeInMilliseconds() + 50;
