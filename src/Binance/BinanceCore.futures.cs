@@ -40,7 +40,7 @@ namespace TradeTable.Binance
         public static string GenerateSignature(List<Parameter> parameters)
         {
             string queryString = "";
-            foreach (RestSharp.Parameter param in parameters)
+            foreach (Parameter param in parameters)
             {
                 // Parameters are joined in list order with no URL encoding, so the order and raw
                 // values must match what is actually sent.
@@ -50,9 +50,8 @@ namespace TradeTable.Binance
             // With an empty list the query string is empty and the HMAC is taken over zero bytes.
             queryString = queryString.TrimEnd('&');
                 // Calcular la firma HMAC SHA256
-                string apiSecret = SecretKeyBF;
                 var encoding = new UTF8Encoding();
-                byte[] keyBytes = encoding.GetBytes(apiSecret);
+                byte[] keyBytes = encoding.GetBytes(SecretKeyBF);
                 byte[] messageBytes = encoding.GetBytes(queryString);
                 using (var hmacsha256 = new HMACSHA256(keyBytes))
                 {
@@ -69,8 +68,6 @@ namespace TradeTable.Binance
             // The symbol is uppercased before both the query and the signature use it, so the two
             // stay identical.
             symbol = symbol.ToUpper();
-            // quantity is already a string, so ToString returns the same value.
-            quantity = quantity.ToString();
             // One timestamp value is used for both the query parameter and the signed string;
             // reading the clock twice could make them differ.
             long timestamp = CurrentTimeInMilliseconds();
@@ -137,7 +134,6 @@ namespace TradeTable.Binance
         {
             symbol = symbol.ToUpper();
             string type = "MARKET";
-            quantity = quantity.ToString();
             long timestamp = CurrentTimeInMilliseconds();
             string timestampString = timestamp.ToString();
             using var client = new RestClient(UrlBFV1);
@@ -191,8 +187,7 @@ namespace TradeTable.Binance
             {
                 // Lógica para manejar los datos si la solicitud es exitosa
          
-                List<BalanceInfoBFV2> BalanceInfoBFV2 = JsonConvert.DeserializeObject<List<BalanceInfoBFV2>>(response.Content);
-                return BalanceInfoBFV2;
+                return JsonConvert.DeserializeObject<List<BalanceInfoBFV2>>(response.Content);
             } else
             {
                 return new List<BalanceInfoBFV2>();

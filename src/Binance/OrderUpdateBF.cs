@@ -10,7 +10,7 @@ namespace TradeTable.Binance
     {
         private string _eventType;
         private long _eventTime;
-        private long _transaction;
+        private long _transactionTime;
         private OrderData _order;
 
         /// <summary>
@@ -43,12 +43,12 @@ namespace TradeTable.Binance
         /// two never collide because they sit in different objects.
         /// </summary>
         [JsonProperty("T")]
-        public long Transaction
+        public long TransactionTime
         {
-            get { return _transaction;}
+            get { return _transactionTime;}
             set
             {
-                _transaction = value;
+                _transactionTime = value;
             }
         }
         /// <summary>
