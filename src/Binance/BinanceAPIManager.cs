@@ -12,86 +12,86 @@ namespace TradeTable.Binance
     /// </summary>
     public class BatchOrdersResponse
     {
-        [JsonPropertyAttribute("clientOrderId")]
+        [JsonProperty("clientOrderId")]
         public string ClientOrderId { get; set; }
 
-        [JsonPropertyAttribute("cumQty")]
+        [JsonProperty("cumQty")]
         public decimal CumQty { get; set; }
 
-        [JsonPropertyAttribute("cumQuote")]
+        [JsonProperty("cumQuote")]
         public decimal CumQuote { get; set; }
 
-        [JsonPropertyAttribute("executedQty")]
+        [JsonProperty("executedQty")]
         public decimal ExecutedQty { get; set; }
 
-        [JsonPropertyAttribute("orderId")]
+        [JsonProperty("orderId")]
         public long OrderId { get; set; }
 
-        [JsonPropertyAttribute("avgPrice")]
+        [JsonProperty("avgPrice")]
         public decimal AvgPrice { get; set; }
 
-        [JsonPropertyAttribute("origQty")]
+        [JsonProperty("origQty")]
         public decimal OrigQty { get; set; }
 
-        [JsonPropertyAttribute("price")]
+        [JsonProperty("price")]
         public decimal Price { get; set; }
 
-        [JsonPropertyAttribute("reduceOnly")]
+        [JsonProperty("reduceOnly")]
         public bool ReduceOnly { get; set; }
 
-        [JsonPropertyAttribute("side")]
+        [JsonProperty("side")]
         public string Side { get; set; }
 
-        [JsonPropertyAttribute("positionSide")]
+        [JsonProperty("positionSide")]
         public string PositionSide { get; set; }
 
-        [JsonPropertyAttribute("status")]
+        [JsonProperty("status")]
         public string Status { get; set; }
 
-        [JsonPropertyAttribute("stopPrice")]
+        [JsonProperty("stopPrice")]
         public decimal StopPrice { get; set; }
 
         /// <summary>
         /// Declared as string here although CheckOrderBF maps the same field to bool, so the two
         /// classes cannot share one converted value without parsing.
         /// </summary>
-        [JsonPropertyAttribute("closePosition")]
+        [JsonProperty("closePosition")]
         public string ClosePosition { get; set; }
 
-        [JsonPropertyAttribute("symbol")]
+        [JsonProperty("symbol")]
         public string Symbol { get; set; }
 
-        [JsonPropertyAttribute("timeInForce")]
+        [JsonProperty("timeInForce")]
         public string TimeInForce { get; set; }
 
-        [JsonPropertyAttribute("type")]
+        [JsonProperty("type")]
         public string Type { get; set; }
 
-        [JsonPropertyAttribute("origType")]
+        [JsonProperty("origType")]
         public string OrigType { get; set; }
 
-        [JsonPropertyAttribute("activatePrice")]
+        [JsonProperty("activatePrice")]
         public decimal ActivatePrice { get; set; }
 
-        [JsonPropertyAttribute("priceRate")]
+        [JsonProperty("priceRate")]
         public decimal PriceRate { get; set; }
 
-        [JsonPropertyAttribute("updateTime")]
+        [JsonProperty("updateTime")]
         public long UpdateTime { get; set; }
 
-        [JsonPropertyAttribute("workingType")]
+        [JsonProperty("workingType")]
         public string WorkingType { get; set; }
 
-        [JsonPropertyAttribute("priceProtect")]
+        [JsonProperty("priceProtect")]
         public bool PriceProtect { get; set; }
 
         /// <summary>
         /// Only filled for a failed entry in the batch; stays 0 when the JSON has no "code" field.
         /// </summary>
-        [JsonPropertyAttribute("code")]
+        [JsonProperty("code")]
         public int Code { get; set; }
 
-        [JsonPropertyAttribute("msg")]
+        [JsonProperty("msg")]
         public string Msg { get; set; }
 
         /// <summary>
@@ -134,16 +134,16 @@ namespace TradeTable.Binance
     }
     public class ChangeLeverageResponseBF
     {
-        [JsonPropertyAttribute("leverage")]
+        [JsonProperty("leverage")]
         public int Leverage { get; set; }
 
         /// <summary>
         /// Kept as a string rather than a decimal, so callers must parse it before any arithmetic.
         /// </summary>
-        [JsonPropertyAttribute("maxNotionalValue")]
+        [JsonProperty("maxNotionalValue")]
         public string MaxNotionalValue { get; set; }
 
-        [JsonPropertyAttribute("symbol")]
+        [JsonProperty("symbol")]
         public string Symbol { get; set; }
     }
     /// <summary>
@@ -152,33 +152,33 @@ namespace TradeTable.Binance
     /// </summary>
     public class ChangeMarginTypeResponseBF
     {
-        [JsonPropertyAttribute("code")]
+        [JsonProperty("code")]
         public int Code { get; set; }
 
-        [JsonPropertyAttribute("msg")]
+        [JsonProperty("msg")]
         public string Msg { get; set; }
     }
     public class ChangeMultiAssetsModeBF
     {
-        [JsonPropertyAttribute("code")]
+        [JsonProperty("code")]
         public int Code { get; set; }
 
-        [JsonPropertyAttribute("msg")]
+        [JsonProperty("msg")]
         public string Msg { get; set; }
     }
     public class GetPositionModeBFV1
     {
-        [JsonPropertyAttribute("dualSidePosition")]
+        [JsonProperty("dualSidePosition")]
         public bool DualSidePosition { get; set; }
     }
     public class GetMultiAssetsModeBFV1
     {
-        [JsonPropertyAttribute("multiAssetsMargin")]
+        [JsonProperty("multiAssetsMargin")]
         public bool MultiAssetsMargin { get; set; }
     }
     public class ServerTimeBFV1
     {
-        [JsonPropertyAttribute("serverTime")]
+        [JsonProperty("serverTime")]
         public long ServerTime { get; set; }
     }
     /// <summary>
@@ -187,108 +187,108 @@ namespace TradeTable.Binance
     /// </summary>
     public class CheckOrderBF
     {
-        [JsonPropertyAttribute("avgPrice")]
+        [JsonProperty("avgPrice")]
         public decimal AvgPrice { get; set; }
 
-        [JsonPropertyAttribute("clientOrderId")]
+        [JsonProperty("clientOrderId")]
         public string ClientOrderId { get; set; }
 
-        [JsonPropertyAttribute("cumQuote")]
+        [JsonProperty("cumQuote")]
         public decimal CumQuote { get; set; }
 
-        [JsonPropertyAttribute("executedQty")]
+        [JsonProperty("executedQty")]
         public decimal ExecutedQty { get; set; }
 
-        [JsonPropertyAttribute("orderId")]
+        [JsonProperty("orderId")]
         public long OrderId { get; set; }
 
-        [JsonPropertyAttribute("origQty")]
+        [JsonProperty("origQty")]
         public decimal OrigQty { get; set; }
 
-        [JsonPropertyAttribute("origType")]
+        [JsonProperty("origType")]
         public string OrigType { get; set; }
 
-        [JsonPropertyAttribute("price")]
+        [JsonProperty("price")]
         public decimal Price { get; set; }
 
-        [JsonPropertyAttribute("reduceOnly")]
+        [JsonProperty("reduceOnly")]
         public bool ReduceOnly { get; set; }
 
-        [JsonPropertyAttribute("side")]
+        [JsonProperty("side")]
         public string Side { get; set; }
 
-        [JsonPropertyAttribute("positionSide")]
+        [JsonProperty("positionSide")]
         public string PositionSide { get; set; }
 
-        [JsonPropertyAttribute("status")]
+        [JsonProperty("status")]
         public string Status { get; set; }
 
-        [JsonPropertyAttribute("stopPrice")]
+        [JsonProperty("stopPrice")]
         public decimal StopPrice { get; set; }
 
         /// <summary>
         /// Bool here, while BatchOrdersResponse reads the same field as a string.
         /// </summary>
-        [JsonPropertyAttribute("closePosition")]
+        [JsonProperty("closePosition")]
         public bool ClosePosition { get; set; }
 
-        [JsonPropertyAttribute("symbol")]
+        [JsonProperty("symbol")]
         public string Symbol { get; set; }
 
-        [JsonPropertyAttribute("time")]
+        [JsonProperty("time")]
         public long Time { get; set; }
 
-        [JsonPropertyAttribute("timeInForce")]
+        [JsonProperty("timeInForce")]
         public string TimeInForce { get; set; }
 
-        [JsonPropertyAttribute("type")]
+        [JsonProperty("type")]
         public string Type { get; set; }
 
-        [JsonPropertyAttribute("activatePrice")]
+        [JsonProperty("activatePrice")]
         public decimal ActivatePrice { get; set; }
 
-        [JsonPropertyAttribute("priceRate")]
+        [JsonProperty("priceRate")]
         public decimal PriceRate { get; set; }
 
-        [JsonPropertyAttribute("updateTime")]
+        [JsonProperty("updateTime")]
         public long UpdateTime { get; set; }
 
-        [JsonPropertyAttribute("workingType")]
+        [JsonProperty("workingType")]
         public string WorkingType { get; set; }
 
-        [JsonPropertyAttribute("priceProtect")]
+        [JsonProperty("priceProtect")]
         public bool PriceProtect { get; set; }
     }
     public class ErrorCodesBF
     {
-        [JsonPropertyAttribute("code")]
+        [JsonProperty("code")]
         public int Code { get; set; }
 
-        [JsonPropertyAttribute("msg")]
+        [JsonProperty("msg")]
         public string Msg { get; set; }
     }
     public class JSONMarketOrderObject
     {
-        [JsonPropertyAttribute("type")]
+        [JsonProperty("type")]
         public string Type { get; set; }
 
-        [JsonPropertyAttribute("symbol")]
+        [JsonProperty("symbol")]
         public string Symbol { get; set; }
 
-        [JsonPropertyAttribute("side")]
+        [JsonProperty("side")]
         public string Side { get; set; }
 
         /// <summary>
         /// Sent as a string so the quantity keeps exactly the digits the caller formatted, with no
         /// culture or decimal-scale change on serialization.
         /// </summary>
-        [JsonPropertyAttribute("quantity")]
+        [JsonProperty("quantity")]
         public string Quantity { get; set; }
 
-        [JsonPropertyAttribute("newClientOrderId")]
+        [JsonProperty("newClientOrderId")]
         public string NewClientOrderId { get; set; }
 
-        [JsonPropertyAttribute("newOrderRespType")]
+        [JsonProperty("newOrderRespType")]
         public string NewOrderRespType { get; set; }
 
         /// <summary>
@@ -314,56 +314,56 @@ namespace TradeTable.Binance
         /// case-sensitive: "e" is the event type and "E" the event time, so the two must not be
         /// merged or renamed.
         /// </summary>
-        [JsonPropertyAttribute("e")]
+        [JsonProperty("e")]
         public string EventType { get; set; }
 
         /// <summary>
         /// Event time as a long; a value in milliseconds would overflow int.
         /// </summary>
-        [JsonPropertyAttribute("E")]
+        [JsonProperty("E")]
         public long EventTime { get; set; }
 
-        [JsonPropertyAttribute("cw")]
+        [JsonProperty("cw")]
         public decimal CrossWalletBalance { get; set; }
 
         /// <summary>
         /// One entry per position in the margin-call event; null when the "p" field is absent.
         /// </summary>
-        [JsonPropertyAttribute("p")]
+        [JsonProperty("p")]
         public PositionsOfMarginCall[] PosMarginCall { get; set; }
     }
     public class PositionsOfMarginCall
     {
-        [JsonPropertyAttribute("s")]
+        [JsonProperty("s")]
         public string Symbol { get; set; }
 
-        [JsonPropertyAttribute("ps")]
+        [JsonProperty("ps")]
         public string PositionSide { get; set; }
 
         /// <summary>
         /// Signed amount; the sign carries the position direction, so do not take its absolute
         /// value before comparing with PositionSide.
         /// </summary>
-        [JsonPropertyAttribute("pa")]
+        [JsonProperty("pa")]
         public decimal PositionAmount { get; set; }
 
-        [JsonPropertyAttribute("mt")]
+        [JsonProperty("mt")]
         public string MarginType { get; set; }
 
-        [JsonPropertyAttribute("iw")]
+        [JsonProperty("iw")]
         public decimal IsolatedWallet { get; set; }
 
-        [JsonPropertyAttribute("mp")]
+        [JsonProperty("mp")]
         public decimal MarkPrice { get; set; }
 
-        [JsonPropertyAttribute("up")]
+        [JsonProperty("up")]
         public decimal UnrealizedPnL { get; set; }
 
         /// <summary>
         /// Kept as a string unlike the other amounts in this class, so it needs parsing before
         /// comparison with wallet values.
         /// </summary>
-        [JsonPropertyAttribute("mm")]
+        [JsonProperty("mm")]
         public string MaintenanceMarginRequired { get; set; }
     }
 }
