@@ -332,7 +332,7 @@ namespace TradeTable
             try
             {
                 // Any exception that escapes the connection flow closes the window.
-                string storedVisitors = await fileIOService.LoadVAsync();
+                string storedVisitors = await fileIOService.LoadVisitorsAsync();
                 visitors = string.IsNullOrWhiteSpace(storedVisitors) ? new List<Visitor>() : JsonConvert.DeserializeObject<List<Visitor>>(storedVisitors);
                 await ConnectAccountAsync();
             }

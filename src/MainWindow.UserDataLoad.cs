@@ -231,7 +231,7 @@ namespace TradeTable
 
                 try
                 {
-                    credentialsJson = await fileIOService.LoadDataSetBFASync();
+                    credentialsJson = await fileIOService.LoadDataSetBFAsync();
                 }
                 catch (Exception) { }
 
@@ -352,7 +352,7 @@ namespace TradeTable
                     // The visitor list is saved before the credentials, and it is saved with the
                     // new entry in it.
                     string visitorsJson = JsonConvert.SerializeObject(visitors);
-                    await fileIOService.SaveVAsync(visitorsJson);
+                    await fileIOService.SaveVisitorsAsync(visitorsJson);
 
                     MenuExitItem.Visibility = Visibility.Collapsed; MenuAboutItem.Visibility = Visibility.Visible; IsSignedIn = true;
                     PanelStatus.Visibility = Visibility.Visible;

@@ -19,20 +19,20 @@ namespace TradeTable.Services
     public class FileIOService
     {
         /// <summary>
-        /// Part of the file name for every record except the one in LoadVAsync/SaveVAsync and the
-        /// test data file, so different suffixes keep separate sets of files side by side. It is
-        /// read at each call, so changing it between a save and a load makes the load open a
-        /// different file.
+        /// Part of the file name for every record except the one in
+        /// LoadVisitorsAsync/SaveVisitorsAsync and the test data file, so different suffixes keep
+        /// separate sets of files side by side. It is read at each call, so changing it between a
+        /// save and a load makes the load open a different file.
         /// </summary>
         public string FileSuffix;
 
         /// <summary>
-        /// Reads the record that SaveVAsync writes. This name has no FileSuffix, so it is shared
-        /// across suffixes, unlike the record read by LoadV.
+        /// Reads the record that SaveVisitorsAsync writes. This name has no FileSuffix, so it is
+        /// shared across suffixes, unlike the record read by LoadDataSetBF.
         /// </summary>
-        public async Task<string> LoadVAsync()
+        public async Task<string> LoadVisitorsAsync()
         {
-            string s = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
                 // OpenOrCreate means a first run creates an empty file instead of throwing, and
@@ -57,15 +57,14 @@ namespace TradeTable.Services
                 }
 
             });
-            return s;
         }
 
 
         /// <summary>
-        /// Reads the suffixed record that SaveDataSetBFAsync writes; LoadDataSetBFASync is the only
+        /// Reads the suffixed record that SaveDataSetBFAsync writes; LoadDataSetBFAsync is the only
         /// caller shown.
         /// </summary>
-        private string LoadV()
+        private string LoadDataSetBF()
         {
             IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
 
@@ -93,9 +92,9 @@ namespace TradeTable.Services
         /// shorter. The result is always true; a failure comes out as an exception from the awaited
         /// task, not as false.
         /// </summary>
-        public async Task<bool> SaveVAsync(string SaveV)
+        public async Task<bool> SaveVisitorsAsync(string SaveVisitors)
         {
-            bool f = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
 
@@ -106,33 +105,30 @@ namespace TradeTable.Services
                     // complete on disk after this block ends.
                     using (StreamWriter writer = new StreamWriter(stream))
                     {
-                        writer.Write(SaveV);
+                        writer.Write(SaveVisitors);
                     }
                 }
 
                 return true;
             });
-            return f;
         }
 
         /// <summary>
-        /// Runs the synchronous LoadV on a pool thread so the UI thread stays free during file
-        /// access.
+        /// Runs the synchronous LoadDataSetBF on a pool thread so the UI thread stays free during
+        /// file access.
         /// </summary>
-        public async Task<string> LoadDataSetBFASync()
+        public async Task<string> LoadDataSetBFAsync()
         {
-            string b = await Task.Factory.StartNew(() => this.LoadV());
-
-            return b;
+            return await Task.Factory.StartNew(() => LoadDataSetBF());
         }
 
         /// <summary>
-        /// Writes the file that LoadV reads. The name must be built exactly as in LoadV, prefix,
-        /// FileSuffix, then extension, or the saved data will not be found.
+        /// Writes the file that LoadDataSetBF reads. The name must be built exactly as in
+        /// LoadDataSetBF, prefix, FileSuffix, then extension, or the saved data will not be found.
         /// </summary>
         public async Task<bool> SaveDataSetBFAsync(string SaveData)
         {
-            bool b = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
 
@@ -147,25 +143,16 @@ namespace TradeTable.Services
 
                 return true;
             });
-
-            return b;
         }
 
 
 
         /// <summary>
-        /// The anonymous object only carries this into the lambda; the call goes to the synchronous
-        /// loader with the same Key and IV.
+        /// Passes the Key and IV on to the synchronous group loader running on a pool thread.
         /// </summary>
         public async Task<BindingList<GroupSettingsBF>> LoadDataActiveGroupSettingsBFListEncryptAsync(byte[] Key, byte[] IV)
         {
-            BindingList<GroupSettingsBF> GroupSetBFListRet = await Task.Factory.StartNew(() => new
-            {
-                Key,
-                IV,
-                ss = this
-            }.ss.LoadDataActiveGroupSettingsBFListEncrypt(Key, IV));
-            return GroupSetBFListRet;
+            return await Task.Factory.StartNew(() => LoadDataActiveGroupSettingsBFListEncrypt(Key, IV));
         }
 
 
@@ -211,10 +198,7 @@ namespace TradeTable.Services
 
                             // A stored JSON null deserialises to null, so this method can return
                             // null as well as a list.
-                            BindingList<GroupSettingsBF> sr =
-                                JsonConvert.DeserializeObject<BindingList<GroupSettingsBF>>(data);
-
-                            return sr;
+                            return JsonConvert.DeserializeObject<BindingList<GroupSettingsBF>>(data);
                         }
                     }
                 }
@@ -233,7 +217,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<bool> SaveDataActiveGroupSettingsBFListEncryptAsync(BindingList<GroupSettingsBF> GroupSetBFList, byte[] Key, byte[] IV)
         {
-            bool ret = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 // Create an Aes object
                 // with the specified key and IV.
@@ -272,7 +256,6 @@ namespace TradeTable.Services
                 }
                 return true;
             });
-            return ret;
         }
 
 
@@ -318,13 +301,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<BindingList<CryptoCoinSpread>> LoadDataCryptoCoinSpreadListEncryptAsync(byte[] Key, byte[] IV)
         {
-            BindingList<CryptoCoinSpread> CryptoCoinSpreadListRet = await Task.Factory.StartNew(() => new
-            {
-                Key,
-                IV,
-                ss = this
-            }.ss.LoadDataCryptoCoinSpreadListEncrypt(Key, IV));
-            return CryptoCoinSpreadListRet;
+            return await Task.Factory.StartNew(() => LoadDataCryptoCoinSpreadListEncrypt(Key, IV));
         }
 
 
@@ -363,10 +340,7 @@ namespace TradeTable.Services
                                 return new BindingList<CryptoCoinSpread>();
                             }
 
-                            BindingList<CryptoCoinSpread> sr =
-                                JsonConvert.DeserializeObject<BindingList<CryptoCoinSpread>>(data);
-
-                            return sr;
+                            return JsonConvert.DeserializeObject<BindingList<CryptoCoinSpread>>(data);
                         }
                     }
                 }
@@ -384,7 +358,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<bool> SaveDataCryptoCoinSpreadListEncryptAsync(BindingList<CryptoCoinSpread> CCSList, byte[] Key, byte[] IV)
         {
-            bool ret = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 // Create an Aes object
                 // with the specified key and IV.
@@ -417,7 +391,6 @@ namespace TradeTable.Services
                 }
                 return true;
             });
-            return ret;
 
         }
 
@@ -465,7 +438,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<BindingList<UnpairedMistake>> LoadUnpairedMistakeListEncryptAsync(byte[] Key, byte[] IV)
         {
-            BindingList<UnpairedMistake> UnpairedMistakeListRet = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 try
                 {
@@ -497,10 +470,7 @@ namespace TradeTable.Services
                                     return new BindingList<UnpairedMistake>();
                                 }
 
-                                BindingList<UnpairedMistake> sr =
-                                    JsonConvert.DeserializeObject<BindingList<UnpairedMistake>>(data);
-
-                                return sr;
+                                return JsonConvert.DeserializeObject<BindingList<UnpairedMistake>>(data);
                             }
                         }
                     }
@@ -510,7 +480,6 @@ namespace TradeTable.Services
                     return new BindingList<UnpairedMistake>();
                 }
             });
-            return UnpairedMistakeListRet;
         }
 
 
@@ -520,7 +489,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<bool> SaveUnpairedMistakeListEncryptAsync(BindingList<UnpairedMistake> UnpairedMistakeList, byte[] Key, byte[] IV)
         {
-            bool ret = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 // Create an Aes object
                 // with the specified key and IV.
@@ -550,7 +519,6 @@ namespace TradeTable.Services
                 }
                 return true;
             });
-            return ret;
         }
 
 
@@ -561,7 +529,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<BindingList<ErrSinglePosition>> LoadDataErrSinglePositionListEncryptAsync(byte[] Key, byte[] IV)
         {
-            BindingList<ErrSinglePosition> ErrSinglePositionListRet = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 try
                 {
@@ -593,10 +561,7 @@ namespace TradeTable.Services
                                     return new BindingList<ErrSinglePosition>();
                                 }
 
-                                BindingList<ErrSinglePosition> sr =
-                                    JsonConvert.DeserializeObject<BindingList<ErrSinglePosition>>(data);
-
-                                return sr;
+                                return JsonConvert.DeserializeObject<BindingList<ErrSinglePosition>>(data);
                             }
                         }
                     }
@@ -606,7 +571,6 @@ namespace TradeTable.Services
                     return new BindingList<ErrSinglePosition>();
                 }
             });
-            return ErrSinglePositionListRet;
         }
 
 
@@ -616,7 +580,7 @@ namespace TradeTable.Services
         /// </summary>
         public async Task<bool> SaveDataErrSinglePositionListEncryptAsync(BindingList<ErrSinglePosition> ErrSinglePositionList, byte[] Key, byte[] IV)
         {
-            bool ret = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 // Create an Aes object
                 // with the specified key and IV.
@@ -646,7 +610,6 @@ namespace TradeTable.Services
                 }
                 return true;
             });
-            return ret;
         }
 
         /// <summary>
@@ -683,10 +646,7 @@ namespace TradeTable.Services
                                 return new BindingList<TestData>();
                             }
 
-                            BindingList<TestData> sr =
-                                JsonConvert.DeserializeObject<BindingList<TestData>>(data);
-
-                            return sr;
+                            return JsonConvert.DeserializeObject<BindingList<TestData>>(data);
                         }
                     }
                 }

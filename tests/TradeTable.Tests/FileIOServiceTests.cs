@@ -57,12 +57,12 @@ namespace TradeTable.Tests
         public async Task PlainRecordsAreKeptPerSuffixExceptTheSharedOne()
         {
             await service.SaveDataSetBFAsync("{\"BFEPK\":\"k\"}");
-            await service.SaveVAsync("[{\"Name\":\"n\"}]");
+            await service.SaveVisitorsAsync("[{\"Name\":\"n\"}]");
             var other = new FileIOService { FileSuffix = Guid.NewGuid().ToString("N") };
 
-            Assert.Equal("{\"BFEPK\":\"k\"}", await service.LoadDataSetBFASync());
-            Assert.Equal(string.Empty, await other.LoadDataSetBFASync());
-            Assert.Equal("[{\"Name\":\"n\"}]", await other.LoadVAsync());
+            Assert.Equal("{\"BFEPK\":\"k\"}", await service.LoadDataSetBFAsync());
+            Assert.Equal(string.Empty, await other.LoadDataSetBFAsync());
+            Assert.Equal("[{\"Name\":\"n\"}]", await other.LoadVisitorsAsync());
         }
     }
 }
