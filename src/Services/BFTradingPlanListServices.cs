@@ -214,19 +214,18 @@ namespace TradeTable.Services
             {
                 // The items are copied first, because the deferred OrderBy would otherwise read
                 // the BindingList while it is being cleared.
-                List<TradingPlan> list1 = new List<TradingPlan>(TradingPlans.Count);
+                List<TradingPlan> tempList = new List<TradingPlan>(TradingPlans.Count);
                 foreach (var item in TradingPlans)
                 {
-                    list1.Add(item);
+                    tempList.Add(item);
                 }
                 // OrderBy is a stable sort, so plans with equal NumLvl keep their current relative
                 // order.
-                IOrderedEnumerable<TradingPlan> list2 = list1.OrderBy(e => e.NumLvl);
-                List<TradingPlan> list3 = list2.ToList();
+                IOrderedEnumerable<TradingPlan> sortedList = tempList.OrderBy(e => e.NumLvl);
                 // The list is cleared and refilled, so each item raises its own list-changed
                 // event. Bound views see a reset followed by one add per plan.
                 TradingPlans.Clear();
-                foreach (var item in list2)
+                foreach (var item in sortedList)
                 {
                     TradingPlans.Add(item);
                 }
@@ -234,15 +233,14 @@ namespace TradeTable.Services
         }
         public static void SortTradingPlanList(BindingList<TradingPlan> TradingPlans)
         {
-            List<TradingPlan> list1 = new List<TradingPlan>(TradingPlans.Count);
+            List<TradingPlan> tempList = new List<TradingPlan>(TradingPlans.Count);
             foreach (var item in TradingPlans)
             {
-                list1.Add(item);
+                tempList.Add(item);
             }
-            IOrderedEnumerable<TradingPlan> list2 = list1.OrderBy(e => e.NumLvl);
-            List<TradingPlan> list3 = list2.ToList();
+            IOrderedEnumerable<TradingPlan> sortedList = tempList.OrderBy(e => e.NumLvl);
             TradingPlans.Clear();
-            foreach (var item in list2)
+            foreach (var item in sortedList)
             {
                 TradingPlans.Add(item);
             }

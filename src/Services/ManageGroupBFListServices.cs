@@ -19,7 +19,6 @@ namespace TradeTable.Services
             }
             // OrderBy is stable, so entries with equal GroupId keep their current relative order.
             var sortedList = tempList.OrderBy(e => e.GroupId);
-            var completedList = sortedList.ToList();
             ManageGroupBFList.Clear();
             foreach (var item in sortedList)
             {

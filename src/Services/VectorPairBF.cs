@@ -13,13 +13,13 @@ namespace TradeTable.Services
         decimal _value1 = decimal.Zero;
         decimal _value2 = decimal.Zero;
         string _pattern = string.Empty;
-        List<decimal> _vectorСoordinates;
+        List<decimal> _vectorCoordinates;
 
         public decimal ValueT0 { get { return _value0; } set { _value0 = value; } }
         public decimal ValueT1 { get { return _value1; } set { _value1 = value; } }
         public string Pattern { get { return _pattern; }set { _pattern = value; } }
         public decimal ValueT2 { get { return _value2; } set { _value2 = value; } }
-        public List<decimal> VectorСoordinates { get { return _vectorСoordinates; }set { _vectorСoordinates = value; } }
+        public List<decimal> VectorCoordinates { get { return _vectorCoordinates; }set { _vectorCoordinates = value; } }
 
         /// <summary>
         /// Only the all-empty state records anything: the first value that differs from ValueT0 is
