@@ -725,9 +725,8 @@ namespace TradeTable.Services
                                     }
                                 }
 
-                                // Short trailing operates below the take-profit... wait, above it:
-                                // the ask spread must lie above LineTakeProfit and at or below
-                                // NextPriceIndex.
+                                // Short trailing: the ask spread must lie above LineTakeProfit and
+                                // at or below NextPriceIndex.
                                 if (!item1.CloseAll & AskPriceSpread > item2.LineTakeProfit & AskPriceSpread <= item2.NextPriceIndex & item2.ActualLinePathId < item2.CountLinePathId & item2.InPosition & item2.Enable & !item2.Busy)
                                 {
                                     for (int i = item2.CountLinePathId, a = 0; a < i; a++)
@@ -1094,8 +1093,7 @@ namespace TradeTable.Services
                 }
                 return LogBF;
             }
-            LogBF = StringTable.GetString49();
-            return LogBF;
+            return StringTable.GetString49();
         }
 
         /// <summary>
@@ -1210,7 +1208,7 @@ namespace TradeTable.Services
                 item2.OpenCodeMsg2 = ResponseList[R2].Msg;
             }
 
-            LogBF = StringTable.GetString104() + Direction + StringTable.GetString112() + item1.Symbol1.ToString() + StringTable.GetString110() + item1.Symbol2.ToString() + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.OpenCode1.ToString() + StringTable.GetString114() + item2.OpenCodeMsg1 + StringTable.GetString115() + item2.OpenCode2.ToString() + StringTable.GetString116() + item2.OpenCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
+            LogBF = StringTable.GetString104() + Direction + StringTable.GetString112() + item1.Symbol1 + StringTable.GetString110() + item1.Symbol2 + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.OpenCode1.ToString() + StringTable.GetString114() + item2.OpenCodeMsg1 + StringTable.GetString115() + item2.OpenCode2.ToString() + StringTable.GetString116() + item2.OpenCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
             SomeFails.Detected = true;
             return LogBF;
         }
@@ -1234,7 +1232,7 @@ namespace TradeTable.Services
                 item2.CloseCode2 = ResponseList[R2].Code;
                 item2.CloseCodeMsg2 = ResponseList[R2].Msg;
             }
-            LogBF = StringTable.GetString117() + Direction + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString112() + item1.Symbol1.ToString() + StringTable.GetString118() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString119() + item1.Symbol2.ToString() + StringTable.GetString120() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
+            LogBF = StringTable.GetString117() + Direction + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString112() + item1.Symbol1 + StringTable.GetString118() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString119() + item1.Symbol2 + StringTable.GetString120() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
             SomeFails.Detected = true;
             return LogBF;
         }
@@ -1371,7 +1369,7 @@ namespace TradeTable.Services
                 item2.CloseCode2 = ResponseList[R2].Code;
                 item2.CloseCodeMsg2 = ResponseList[R2].Msg;
             }
-            LogBF = StringTable.GetString124() + Direction + StringTable.GetString112() + item1.Symbol1.ToString() + StringTable.GetString110() + item1.Symbol2.ToString() + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString115() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
+            LogBF = StringTable.GetString124() + Direction + StringTable.GetString112() + item1.Symbol1 + StringTable.GetString110() + item1.Symbol2 + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString115() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
 
             SomeFails.Detected = true;
             return LogBF;
@@ -1675,7 +1673,7 @@ namespace TradeTable.Services
                 item2.CloseCode2 = ResponseList[R2].Code;
                 item2.CloseCodeMsg2 = ResponseList[R2].Msg;
             }
-            LogBF = StringTable.GetString132() + Direction + StringTable.GetString112() + item1.Symbol1.ToString() + StringTable.GetString110() + item1.Symbol2.ToString() + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString115() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
+            LogBF = StringTable.GetString132() + Direction + StringTable.GetString112() + item1.Symbol1 + StringTable.GetString110() + item1.Symbol2 + StringTable.GetString100() + item2.Group.ToString() + StringTable.GetString101() + item2.LineId.ToString() + StringTable.GetString113() + item2.CloseCode1.ToString() + StringTable.GetString114() + item2.CloseCodeMsg1 + StringTable.GetString115() + item2.CloseCode2.ToString() + StringTable.GetString116() + item2.CloseCodeMsg2 + StringTable.GetString17() + LogBF + StringTable.GetString17();
 
             SomeFails.Detected = true;
             return LogBF;
