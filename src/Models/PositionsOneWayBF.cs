@@ -15,7 +15,7 @@ namespace TradeTable.Models
         private decimal _liquidationPrice;
         private decimal _unRealizedProfit;
         private decimal _positionAmt;
-        private int _level;
+        private int _leverage;
         private string _marginTipe;
         private bool _isAutoAddMargin;
         private decimal _isolatedMargin;
@@ -29,11 +29,7 @@ namespace TradeTable.Models
         public decimal LiquidationPrice { get { return _liquidationPrice; }set { if (_liquidationPrice == value) return; _liquidationPrice = value; OnPropertyChanged(StringTable.GetString170()); } }
         public decimal UnRealizedProfit { get { return _unRealizedProfit; }set { if (_unRealizedProfit == value) return; _unRealizedProfit = value; OnPropertyChanged(StringTable.GetString135()); } }
         public decimal PositionAmt { get { return _positionAmt; } set { if (_positionAmt == value)return; _positionAmt = value; OnPropertyChanged(StringTable.GetString168()); } }
-        /// <summary>
-        /// Property is Leverage while the backing field is _level; only the property name is
-        /// raised.
-        /// </summary>
-        public int Leverage { get { return _level; } set { if (_level == value) return; _level = value; OnPropertyChanged(StringTable.GetString163()); } }
+        public int Leverage { get { return _leverage; } set { if (_leverage == value) return; _leverage = value; OnPropertyChanged(StringTable.GetString163()); } }
         /// <summary>
         /// Backing field spelling differs from MarginType; the raised name comes from the string
         /// table.
